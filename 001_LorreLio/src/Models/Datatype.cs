@@ -1,0 +1,13 @@
+namespace LorreLio.Models
+{
+    /// <summary>
+    /// The kind of value a setting or field holds.
+    /// </summary>
+    public enum Datatype
+    {
+        Bool   ,
+        String ,
+        Number ,
+        Date
+    }
+}

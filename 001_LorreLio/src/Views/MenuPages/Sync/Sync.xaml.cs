@@ -1,0 +1,26 @@
+using LorreLio.Resources;
+using LorreLio.Resources.Fonts;
+using LorreLio.ViewModels.MenuItems;
+using LorreLio.Views.CheckedInAssets;
+using LorreLio.Views.ServicedAssets;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LorreLio.Views.MenuPages.Sync
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Sync : BaseContentPage
+    {  
+        /// <summary>
+        /// Every instance shares one view model.
+        /// </summary>
+        public Sync()
+        {
+            // Set before InitializeComponent so bindings in the XAML, including the header,
+            // resolve against the shared view model on first load.
+            BindingContext = ViewModelLocator.SyncViewModel;
+            InitializeComponent();
+            
+        }
+    }
+}
