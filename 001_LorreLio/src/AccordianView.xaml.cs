@@ -1,5 +1,4 @@
 using ImageCircle.Forms.Plugin.Abstractions;
-using PanCardView.Extensions;
 using Xamarin.Forms;
 
 namespace LorreLio

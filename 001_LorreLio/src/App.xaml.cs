@@ -130,7 +130,7 @@ namespace LorreLio
 			else
 			{
 				// Logs in again with the stored credentials, if that fails, pushes to login page
-                if ( ! (await Autofac.ResolutionExtensions.Resolve<ILoginService>( _container as ILifetimeScope ) as LoginService).LoginAsync(Settings.UserName, Settings.Password))
+                if ( ! await (Autofac.ResolutionExtensions.Resolve<ILoginService>( _container as ILifetimeScope ) as LoginService).LoginAsync(Settings.UserName, Settings.Password))
 				{
 					//Prompt user on connectivity
 					await Dialogs.AlertAsync("We could not log you in at this time. Please check your connectivity and try again.");

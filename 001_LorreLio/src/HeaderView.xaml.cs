@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LorreLio.Misc;
 using System.Runtime.CompilerServices;
 using PanCardView;
 using LorreLio.ViewModels;

@@ -24,6 +24,6 @@ namespace LorreLio
         public object ProvideValue(IServiceProvider serviceProvider) =>
             Source == null
                 ? null
-                : ImageSource.FromResource(Source, null);
+                : ImageSource.FromResource(Source, (Type)null);
     }
 }

@@ -1,3 +1,4 @@
+using Autofac;
 using LorreLio.ViewModels;
 using LorreLio.ViewModels.Help;
 using LorreLio.ViewModels.Property;

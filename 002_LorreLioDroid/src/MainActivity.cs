@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Acr.UserDialogs;
 using Android;
 using Android.App;
@@ -21,6 +20,7 @@ using LorreLio.Service;
 using Plugin.Permissions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Console = System.Console;
 using Plugin.CurrentActivity;
 using LorreLio.Helpers;
@@ -28,6 +28,7 @@ using XLabs.Platform.Device;
 using Xamarin.Forms.Xaml;
 
 using Plugin.DeviceInfo;
+using Plugin.Messaging;
 
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;

@@ -19,7 +19,7 @@ namespace LorreLio.Helpers
         /// <summary>
         /// frontFacing has no effect here, since TakePhoto always asks for the rear camera.
         /// </summary>
-        public static async Task<MyImage> GetPhoto(bool frontFacing, bool original = false, bool cameraOnly = false)
+        public static async Task<MyImage> GetPhoto(bool frontFacing = false, bool original = false, bool cameraOnly = false)
         {
             // cameraOnly skips the action sheet and goes straight to the camera.
             if (cameraOnly)

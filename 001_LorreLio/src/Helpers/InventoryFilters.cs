@@ -15,7 +15,7 @@ namespace LorreLio.Helpers
         /// furnishing items are appended after the fixed fittings. The fixed fittings are the same
         /// whatever the flag. A null or unknown room type falls through to the final else branch.
         /// </summary>
-        public static List<string> GetFilter(string room, bool unfurnished)
+        public static List<string> GetFilter(string room, bool unfurnished = false)
         {
             // Basic Room has only five structural items when unfurnished. Furnished, it adds the
             // furnishing items gathered from the bedroom, hallway, bathroom, reception and kitchen

@@ -7,7 +7,7 @@ namespace LorreLio.Helpers
     /// renaming a constant is safe but changing its value breaks subscribers still listening on the
     /// old text.
     /// </summary>
-    public class Messages
+    public partial class Messages
     {
         /// <summary>
         /// The value differs from the constant name; subscribers match on "NewMessage", not
@@ -18,8 +18,6 @@ namespace LorreLio.Helpers
         public const string SelectedImageChanged = "SelectedImageChanged";
 
         public const string ToggleSidebar = "ToggleSidebar";
-
-        public const string NewAddItem = "NewAddItem";
 
         public const string NewNavSidebar = "NewNavSidebar";
 

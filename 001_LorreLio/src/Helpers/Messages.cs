@@ -4,7 +4,7 @@ namespace LorreLio.Helpers
     /// Shared string names used as message keys, plus a few texts shown to the user. Keys are
     /// compared by their string value, so two fields holding the same text act as one key.
     /// </summary>
-    public class Messages
+    public partial class Messages
     {
         /// <summary>
         /// Every member is static, so this constructor is never needed to reach the values.

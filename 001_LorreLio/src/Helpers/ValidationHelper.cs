@@ -2,9 +2,9 @@ using System.Text.RegularExpressions;
 
 namespace LorreLio.Helpers
 {
-    public class ValidationHelper
+    public static class ValidationHelper
     {
-        public static bool ValidEmail(string email)
+        public static bool ValidEmail(this string email)
         {
             return email.Contains(".") && email.Contains("@");
         }

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using SQLite;
 using Xamarin.Forms;
 using LorreLio.ViewModels;
-using LorreLio.ApiClients;
 using LorreLio.Service;
 using LorreLio.Database;
 using System.IO;

@@ -7,7 +7,6 @@ using LorreLio.Helpers;
 using LorreLio.Services;
 using Newtonsoft.Json;
 using LorreLio.Models;
-using LorreLio.Resources;
 using System.Linq;
 
 namespace LorreLio.Service

@@ -12,7 +12,7 @@ namespace LorreLio.Service
     /// </summary>
     public class PCAService
     {
-        Uri baseUrl = new Uri("https://api.addressy.com/");
+        public static Uri baseUrl { get; set; } = new Uri("https://api.addressy.com/");
         string key = "YOUR_PCA_API_KEY"; 
 
         static PCAService _current;

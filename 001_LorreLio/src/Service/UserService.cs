@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using LorreLio.Models;
 using Newtonsoft.Json;
-using LorreLio.ViewModels.InventoryModels;
 using LorreLio.ViewModels.SettingsModels;
 using LorreLio.ViewModels;
 using System.Linq;
@@ -132,7 +131,7 @@ namespace LorreLio.Service
                     App.User.NotificationTags.Devices.Add(new DeviceInfo()
                     {
                         DeviceId = App.DeviceId,
-                        DeviceType = platform == "iosuser" ? DeviceType.Ios : DeviceType.Android,
+                        DeviceType = platform == "iosuser" ? DeviceType.Apple : DeviceType.Android,
                         Token = token
                     });
                     result = true;

@@ -4,7 +4,6 @@ using LorreLio.Interfaces;
 using LorreLio.Models;
 using LorreLio.Services;
 using LorreLio.Views.Controls;
-using LorreLio.Views.Pages;
 using Plugin.SpeechRecognition;
 using SignaturePad.Forms;
 using System;

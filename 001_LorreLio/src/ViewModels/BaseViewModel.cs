@@ -44,7 +44,7 @@ namespace LorreLio.ViewModels
 
 
 		[Ignore]
-		public Property ThisProperty { get; set; }
+		public Models.Property ThisProperty { get; set; }
 		[Ignore]
 		//The App Navigation being passed from AppLevel
 		public IAppNavigation Navi { get; set; }

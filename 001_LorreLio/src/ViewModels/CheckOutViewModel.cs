@@ -82,14 +82,14 @@ namespace LorreLio.ViewModels
                 await Task.Run(() => LoadReportForDraft(arg));
             });
 
-            MessagingCenter.Subscribe<CreateReportViewModel, Models.Property>(this, Messages.CheckInFromDraft, async (sender, arg) =>
+            MessagingCenter.Subscribe<CreateReportViewModel, Models.Property>(this, Messages.CheckOutFromDraft, async (sender, arg) =>
             {
                 await Task.Run(() => LoadPropertyForDraft(arg));
             });
 
             // Unlike the other subscriptions this one runs synchronously on the sending thread, so
             // the repository reads in LoadReportForDraft block the sender until they finish.
-            MessagingCenter.Subscribe<CreateReportViewModel, Models.PropertyReport>(this, Messages.CheckInFromDraft, (sender, arg) =>
+            MessagingCenter.Subscribe<CreateReportViewModel, Models.PropertyReport>(this, Messages.CheckOutFromDraft, (sender, arg) =>
             {
                 LoadReportForDraft(arg);
             });

@@ -7,9 +7,7 @@ using Xamarin.Forms;
 using LorreLio.Models;
 using LorreLio.Helpers;
 using LorreLio.Interfaces;
-using LorreLio.Views.MenuPages.Property.Details;
 using System.Threading.Tasks;
-using LorreLio.Controls;
 
 namespace LorreLio.ViewModels
 {

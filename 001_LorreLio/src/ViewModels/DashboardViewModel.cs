@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using PanCardView.Processors;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -50,7 +50,7 @@ namespace LorreLio.ViewModels
             MenuItems.Add(new MenuItem() { Title = "My Profile", IconSource = "ic_person_white_24dp.png", TargetType = typeof(Profile) });
             MenuItems.Add(new MenuItem() { Title = "My Properties", IconSource = "ic_home_white_24dp.png", TargetType = typeof(Dashboard) });
             MenuItems.Add(new MenuItem() { Title = "My Appointments", IconSource = "baseline_event_white_24.png", TargetType = typeof(Appointments) });
-            MenuItems.Add(new MenuItem() { Title = "Help", IconSource = "ic_help_outline_white_24dp.png", TargetType = typeof(Help) });
+            MenuItems.Add(new MenuItem() { Title = "Help", IconSource = "ic_help_outline_white_24dp.png", TargetType = typeof(Views.MenuPages.Help.Help) });
             MenuItems.Add(new MenuItem() { Title = "Settings", IconSource = "ic_settings_white_24dp.png", TargetType = typeof(SettingsPage) });
 
             OnPropertyChanged("MenuItems");

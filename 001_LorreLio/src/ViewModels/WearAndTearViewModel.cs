@@ -302,7 +302,7 @@ namespace LorreLio.ViewModels
             CleaningCharge = 0.0;
             AdditionalCharge = 0.0;
             OnPropertyChanged("SubHeaderTitle");
-            OnPropertyChanged("IsChargeOn");
+            OnPropertyChanged("isChargeOn");
             OnPropertyChanged("CleaningCharge");
             OnPropertyChanged("Inventory");
             OnPropertyChanged("SignatureView");

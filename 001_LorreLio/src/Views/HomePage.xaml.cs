@@ -66,7 +66,7 @@ namespace LorreLio.Views
 					menuPage.ListView.SelectedItem = null;
 					App.SetNavService(Detail);
 				}
-				else if (item.TargetType == typeof(Settings))
+				else if (item.TargetType == typeof(LorreLio.Views.MenuPages.Settings.SettingsPage))
 				{
 					Detail = ViewModelLocator.SettingsNavigation ?? new NavigationPage(ViewModelLocator.SettingsPage);
 					menuPage.ListView.SelectedItem = null;

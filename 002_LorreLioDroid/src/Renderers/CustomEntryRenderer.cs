@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using LorreLio.Abstracts;
 using LorreLio.Droid.Renderers;
 
 [assembly: ExportRenderer(typeof(CustomEntry), typeof(CustomEntryRenderer))]

@@ -1,3 +1,4 @@
+using LorreLio.Abstracts;
 using LorreLio.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

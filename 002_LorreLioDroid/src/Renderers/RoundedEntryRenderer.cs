@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using LorreLio.Abstracts;
 using LorreLio.Droid.Renderers;
 using Android.Views;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using LorreLio.Helpers;
-using LorreLio.Injection;
 using LorreLio.Interfaces;
 using Xamarin.Forms;
 

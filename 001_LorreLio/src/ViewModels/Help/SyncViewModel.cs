@@ -1,7 +1,4 @@
-using LorreLio.Builder;
-using LorreLio.Business;
 using LorreLio.Helpers;
-using LorreLio.Injection;
 using LorreLio.Interfaces;
 using LorreLio.Interfaces.AppServices;
 using LorreLio.Models;

@@ -10,7 +10,6 @@ using LorreLio.Interfaces;
 using LorreLio.Interfaces.AppServices;
 using LorreLio.Models;
 using LorreLio.Service;
-using Splat;
 using Xamarin.Forms;
 
 namespace LorreLio.ViewModels.Property
@@ -521,7 +520,7 @@ namespace LorreLio.ViewModels.Property
                             EmailAddress = App.User.Email,
                             Name = App.User.LastName,
                             PhoneNumber = App.User.MobileNumber ?? "",
-                            ContactType = App.User.UserType == UserType.Agent ? PropertyContact.ContactTypes.Agent : PropertyContact.ContactTypes.Tenancy_Agreement,
+                            ContactType = App.User.UserType == UserType.Agent ? PropertyContact.ContactTypes.Agent : PropertyContact.ContactTypes.Clerk,
                             IsPrimaryContact = false,
                             PropertyUUID = newProperty.UUID,
                             PhotoUrl = App.User.PhotoUrl

@@ -8,7 +8,6 @@ using LorreLio.Interfaces.AppServices;
 using LorreLio.Helpers;
 using Xamarin.Forms;
 using Acr.UserDialogs;
-using LorreLio.Helpers.Behaviours;
 using LorreLio.Views.MenuPages.Property;
 
 namespace LorreLio.ViewModels.Property

@@ -9,12 +9,9 @@ using System.Windows.Input;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Plugin.InputKit.Shared.Exceptions;
-using Plugin.InputKit.Shared.Validations;
 using LorreLio.Interfaces.AppServices;
 using LorreLio.Views.MenuPages.Property;
 using LorreLio.Models;
-using LorreLio.Interfaces.MemoryStorage;
 
 namespace LorreLio.ViewModels.Property
 {
@@ -374,7 +371,7 @@ namespace LorreLio.ViewModels.Property
             {
                 i = filtered.FirstOrDefault(f => f.UUID == item.UUID);
                 Inventory.Add(i);
-                PropertyInventoryRepository.InsertOrReplace(i, dirty: true);
+                PropertyInventoryRepository.InsertOrReplace(i, setAsUpdated: true);
             }
             
             i.Selected = !i.Selected;
@@ -431,7 +428,7 @@ namespace LorreLio.ViewModels.Property
             {
                 ThisRoom.Type = RoomTypes[RoomTypeSelectedIndex];
             }
-            RoomSvc.InsertOrReplace(ThisRoom, dirty: true);
+            RoomSvc.InsertOrReplace(ThisRoom, setAsUpdated: true);
 
             // Every stored link for this room is deleted, and then the rebuilt list is inserted.
             // The rebuilt list replaces whatever was stored before.
@@ -443,7 +440,7 @@ namespace LorreLio.ViewModels.Property
 
             foreach (var i in ThisRoom.Inventory)
             {
-                RoomInvSvc.InsertOrReplace(i, dirty: true);
+                RoomInvSvc.InsertOrReplace(i, setAsUpdated: true);
             }
 
             // The page is popped before RoomSaved is sent. Archive does these two steps in the

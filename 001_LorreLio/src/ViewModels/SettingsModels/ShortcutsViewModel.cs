@@ -73,7 +73,7 @@ namespace LorreLio.ViewModels.SettingsModels
             // Offline, the server update is skipped and navigation still goes back, so the server
             // keeps its old UseShortCuts value.
             if(NetworkHelpers.IsInternetConnection("You are currently offline."))
-                await UsrSvc.UpdateSettings(new LorreLio.Interfaces.AppServices.SettingsAPIModel()
+                await UsrSvc.UpdateSettings(new SettingsAPIModel()
                 {
                     
                     UseShortCuts = App.User.ShortcutsEnabled

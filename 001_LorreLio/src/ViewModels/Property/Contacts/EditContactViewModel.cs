@@ -111,7 +111,7 @@ namespace LorreLio.ViewModels.Property.Contacts
                 var c = ContRepo.GetById(ID.Value);
 
                 c.Archived = true;
-                ContRepo.Update(c, sync: true);
+                ContRepo.Update(c, setAsUpdated: true);
                 // ContactSaved is also sent for archives, so listeners refresh the same way after
                 // either action.
                 MessagingCenter.Send(this, Helpers.Messages.ContactSaved, c);
@@ -271,7 +271,7 @@ namespace LorreLio.ViewModels.Property.Contacts
                 existingContact.ContactType = (PropertyContact.ContactTypes)ContactTypeSelectedIndex;
                 existingContact.Address = Address;
                 existingContact.ReportHeader = ReportHeader;
-                ContRepo.InsertOrReplace(existingContact, sync: true);
+                ContRepo.InsertOrReplace(existingContact, setAsUpdated: true);
                 MessagingCenter.Send(this, Helpers.Messages.ContactSaved, existingContact);
             }
             else
@@ -290,7 +290,7 @@ namespace LorreLio.ViewModels.Property.Contacts
                     Address = Address,
                     ReportHeader = ReportHeader,
                 };
-                ContRepo.InsertOrReplace(contact, sync: true);
+                ContRepo.InsertOrReplace(contact, setAsUpdated: true);
                 MessagingCenter.Send(this, Helpers.Messages.ContactSaved, contact);
             }
 

@@ -15,7 +15,6 @@ using Plugin.Settings;
 using System.Net;
 using LorreLio.Emails.Models;
 using LorreLio.Emails.Templates;
-using LorreLio.Models.Message;
 using Plugin.Messaging;
 using SQLite;
 

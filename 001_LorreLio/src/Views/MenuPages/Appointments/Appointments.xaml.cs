@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using LorreLio.Abstracts;
 using LorreLio.Models;
-using LorreLio.Views.MenuPages.Reports;
 using LorreLio.Helpers;
 using LorreLio.ViewModels;
 

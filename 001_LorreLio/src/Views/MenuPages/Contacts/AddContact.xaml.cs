@@ -1,6 +1,5 @@
 namespace LorreLio.Views.MenuPages.Contacts
 {
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\MenuPages\\Property\\Contacts\\AddContact.xaml")]
     public partial class AddContact : BaseContentPage
     {
         public AddContact()

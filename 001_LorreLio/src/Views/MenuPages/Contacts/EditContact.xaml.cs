@@ -1,7 +1,6 @@
 using ImageCircle.Forms.Plugin.Abstractions;
 using LorreLio.Abstracts;
 using PanCardView;
-using PanCardView.EventArgs;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Essentials;

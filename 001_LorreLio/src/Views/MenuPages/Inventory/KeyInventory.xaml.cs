@@ -1,15 +1,4 @@
-using LorreLio.DataModels;
-using LorreLio.DataModels.ExtendedModels;
-using LorreLio.Resx;
-using LorreLio.Services.Location;
-using LorreLio.Services.Navigation;
-using LorreLio.Services.Storage;
-using LorreLio.Services.Validation;
 using LorreLio.ViewModels;
-using LorreLio.ViewModels.MenuPages.Property;
-using LorreLio.ViewModels.MenuPages.Property.Inventory;
-using LorreLio.ViewModels.PopupPages;
-using LorreLio.Views.ContentPage.Property;
 using Autofac;
 using Xamarin.Forms;
 

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using LorreLio.Resx;
 
 namespace LorreLio.Views.MenuPages.Login
 {

@@ -1,14 +1,4 @@
-using LorreLio.DataModels;
-using LorreLio.DataModels.ExtendedModels;
-using LorreLio.Resx;
-using LorreLio.Services.Navigation;
-using LorreLio.Services.Storage;
-using LorreLio.Services.Validation;
 using LorreLio.ViewModels;
-using LorreLio.ViewModels.MenuPages.MyAccount;
-using LorreLio.ViewModels.PopupPages;
-using LorreLio.Views.MenuPages.MyAccount.Agent;
-using LorreLio.Views.MenuPages.MyAccount.Properties;
 using Xamarin.Forms;
 
 namespace LorreLio.Views.MenuPages.MyAccount

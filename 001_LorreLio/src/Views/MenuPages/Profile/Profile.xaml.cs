@@ -1,8 +1,6 @@
 using System.Net.Http;
 using Acr.UserDialogs;
 using ImageCircle.Forms.Plugin.Abstractions;
-using LorreLio.Helpers.Common;
-using LorreLio.Services.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,8 +1,5 @@
 using LorreLio.Abstracts;
-using LorreLio.DTOs;
 using LorreLio.Helpers;
-using LorreLio.Utils;
-using LorreLio.ViewModels.Rooms;
 using LorreLio.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using LorreLio.Helpers;
 using LorreLio.ViewModels.SettingsModels;
-using LorreLio.ViewModels.ShortcutModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

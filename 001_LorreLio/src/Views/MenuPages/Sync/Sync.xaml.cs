@@ -1,8 +1,3 @@
-using LorreLio.Resources;
-using LorreLio.Resources.Fonts;
-using LorreLio.ViewModels.MenuItems;
-using LorreLio.Views.CheckedInAssets;
-using LorreLio.Views.ServicedAssets;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

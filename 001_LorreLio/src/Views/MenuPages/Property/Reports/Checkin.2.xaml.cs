@@ -1,18 +1,11 @@
 using System;
 using Xamarin.Forms;
 using LorreLio.Abstracts;
-using Plugin.SpeechRecognition;
 using LorreLio.Views.Controls;
 using Xamarin.Forms.Xaml;
 using LorreLio.Models;
 using System.Threading.Tasks;
-using LorreLio.Controls;
-using LorreLio.Views.ObjectGrids;
 using LorreLio.ViewModels;
-using LorreLio.DataAccess.Services;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
-using Acr.UserDialogs;
 
 
 namespace LorreLio.Views.MenuPages.Property.Reports

@@ -1,11 +1,8 @@
-using LorreLio.ViewModels.MenuPages.Property;
-using LorreLio.ViewModels.MenuPages.Property.Reports;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace LorreLio.Views.MenuPages.Property.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Checkin : BaseContentPage
     {
         /// <summary>

@@ -1,100 +1,10 @@
-using System;
 using LorreLio.Abstracts;
-
-using LorreLio.ContentViews.ReportTypes;
-using LorreLio.ViewModels.Property;
-using LorreLio.ViewModels.Property.Reports;
-using LorreLio.Views.ContentViews.ReportTypes;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace LorreLio.Views.MenuPages.Property.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Checkin : BaseContentPage
     {
-        public CheckinReportViewModel ViewModel => BindingContext as CheckinReportViewModel;
-
-        GeneralInventoryView _GeneralInventoryView;
-        ComplianceInventoryView _ComplianceInventoryView;
-        UtilityInventoryView _UtilityInventoryView;
-        KeyInventoryView _KeyInventoryView;
-
-        public static bool PageCreated = false;
-        public static bool IS_EDITABLE = true;
-        public Checkin()
-        {
-            InitializeComponent();
-            RoomListView.ItemTemplate = new DataTemplate(CreateRoomItemCell);
-        }
-
-        public void GridTemplate_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                if (ViewModel != null)
-                {
-                    ViewModel.RoomListView = RoomListView;
-                    PageCreated = true;
-                    BindingContext = ViewModel;
-                    IS_EDITABLE = ViewModel.Roomnote.IS_EDITABLE;
-                    if (ViewModel.CheckReportType != null)
-                    {
-                        if (ViewModel.CheckReportType.Equals(HolderRequest.RequestedReportType.General))
-                        {
-                            _GeneralInventoryView = new GeneralInventoryView(null);
-                            CheckInventoryReport.IsVisible = GeneralInventoryReportVisibility.IsVisible;
-                            CheckInventoryReport.Children.Add(_GeneralInventoryView);
-                        }
-
-                        if (ViewModel.CheckReportType.Equals(HolderRequest.RequestedReportType.Compliance))
-                        {
-                            _ComplianceInventoryView = new ComplianceInventoryView(null);
-                            CheckInventoryReport.IsVisible = ComplianceInventoryReportVisibility.IsVisible;
-                            CheckInventoryReport.Children.Add(_ComplianceInventoryView);
-                        }
-
-                        if (ViewModel.CheckReportType.Equals(HolderRequest.RequestedReportType.Utility))
-                        {
-                            _UtilityInventoryView = new UtilityInventoryView(null);
-                            CheckInventoryReport.IsVisible = UtilityInventoryReportVisibility.IsVisible;
-                            CheckInventoryReport.Children.Add(_UtilityInventoryView);
-                        }
-
-                        if (ViewModel.CheckReportType.Equals(HolderRequest.RequestedReportType.Key))
-                        {
-                            _KeyInventoryView = new KeyInventoryView(null);
-                            CheckInventoryReport.IsVisible = KeyInventoryReportVisibility.IsVisible;
-                            CheckInventoryReport.Children.Add(_KeyInventoryView);
-                        }
-
-                    }
-                }
-            }
-            catch (Exception exc)
-            {
-                string message = exc.Message;
-                if (exc.InnerException != null)
-                    message += "\n" + exc.InnerException.Message;
-#if DEBUG
-                message += "\n" + exc.StackTrace;
-#endif
-
-            }
-        }
-        public void GridTemplate_SwipeLeft(object sender, EventArgs e)
-        {
-            AnimationExtensions.ScaleTo(sender as SwipeGestureGrid, 1.1, 40, Easing.SpringOut);
-            setLeftSwipeAction();
-        }
-
-        //Animating swipe to right gesture
-        public void GridTemplate_SwipeRight(object sender, EventArgs e)
-        {
-            AnimationExtensions.ScaleTo(sender as SwipeGestureGrid, 1.1, 40, Easing.SpringOut);
-            setRightSwipeAction();
-        }
-
         //Builds the row shown for each room in the room list
         ViewCell CreateRoomItemCell()
         {

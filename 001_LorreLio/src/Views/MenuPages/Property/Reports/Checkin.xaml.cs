@@ -1,4 +1,3 @@
-using Acr.UserDialogs;
 using LorreLio.Helpers;
 using LorreLio.Models;
 using LorreLio.ViewModels;
@@ -15,6 +14,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
         public Checkin()
         {
             InitializeComponent();
+            LoadDataTemplate();
+            RoomListView.ItemTemplate = new DataTemplate(CreateRoomItemCell);
             // The page shares the view model instance held by ViewModelLocator.
             BindingContext = ViewModelLocator.CheckinViewModel;
 
@@ -88,11 +89,6 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 
         private async void NotesEntry_Completed(object sender, EventArgs e)
         {
-            // Finishing the notes entry runs the good-notes command when it is allowed.
-            if (ViewModelLocator.CheckinViewModel.GoodNotesCommand.CanExecute(null))
-            {
-                ViewModelLocator.CheckinViewModel.GoodNotesCommand.Execute(null);
-            }
         }
 
         private void NotesEntry_TextChanged(object sender, TextChangedEventArgs e)
@@ -169,68 +165,24 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 
         private async void GridTemplate_Tapped(object sender, EventArgs e)
         {
-            await Task.Delay(10);
-            Device.BeginInvokeOnMainThread(() =>
+            var parent = sender as Abstracts.SwipeGestureGrid;
+            // A row left slid sideways is animated back to its resting place on tap.
+            if (parent != null && parent.TranslationX != 0)
             {
-                if (sender is Abstracts.SwipeGestureGrid)
-                {
-                    Abstracts.SwipeGestureGrid stackLayout = (Abstracts.SwipeGestureGrid)sender;
-                    // Tapping toggles selection only when the grid is bound to a RoomNote.
-                    if (stackLayout.BindingContext is RoomNote)
-                    {
-                        ((RoomNote)stackLayout.BindingContext).IsSelected = !((RoomNote)stackLayout.BindingContext).IsSelected;
-                    }
-                }
-            });
+                await Task.Delay(100);
+                await parent.TranslateTo(0, 0, 100, Easing.SinIn);
+            }
         }
 
         private async void Search_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The short delay and main-thread dispatch let the entry settle before the list is
-            // rebuilt; any exception inside is swallowed.
-            await Task.Delay(10);
-            Device.BeginInvokeOnMainThread(() =>
+            var entry = sender as Entry;
+            if (entry != null)
             {
-                try
-                {
-                    // Blank input or a missing report leaves the current suggestion list unchanged
-                    // unless the report is null.
-                    if (!string.IsNullOrWhiteSpace(e.NewTextValue) && ViewModelLocator.CheckinViewModel.PropertyReport != null)
-                    {
-                        string input = e.NewTextValue;
-
-                        // Suggestions come from every note in every room, sorted and de-duplicated
-                        // by note text, with leading asterisks stripped for display.
-                        var notes = (ViewModelLocator.CheckinViewModel.PropertyReport ?? ViewModelLocator.PropertyUpdateReportViewModel.PropertyReport).Rooms
-                            .SelectMany(x => x.Notes)
-                            .OrderBy(x => x.Note)
-                            .DistinctBy(x => x.Note)
-                            .Select(x => x.Note.TrimStart('*')).ToList();
-
-                        // Matching ignores case and asterisks, so "*Scuffed" is found by typing
-                        // "scuff".
-                        var filtered = notes.Where(x => x.ToLower().Replace("*", "").Contains(input.ToLower().TrimStart('*')))
-                                             .Select(x => x).Distinct()
-                                             .ToList();
-
-                        if (!filtered.Any() && ViewModelLocator.CheckinViewModel.PropertyReport == null)
-                        {
-                            filtered = notes;
-                        }
-
-                        listView.ItemsSource = filtered.Distinct();
-                    }
-                    else if (ViewModelLocator.CheckinViewModel.PropertyReport == null)
-                    {
-                        listView.ItemsSource = DefaultResources.SearchNotes;
-                        ((Entry)sender).Focus();
-                    }
-                }
-                catch (Exception ex)
-                {
-
-                }
-            });
+                // The suggestion list shows only while the search box has non-blank text.
+                listView.IsVisible = !string.IsNullOrWhiteSpace(entry.Text);
+                MessagingCenter.Send<Checkin, string>(this, "UpdateSearch", entry.Text);
+            }
         }
 
         private void C_TextChanged(object sender, TextChangedEventArgs e)
@@ -263,7 +215,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             // empty field.
             if (((Editor)entry).Text == "SUMMARY COMMENT")
             {
-                entry.Focused += C_Focused;
+                entry.Focused -= C_Focused;
                 ((Editor)entry).Text = "";
             }
         }

@@ -9,10 +9,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 		/// Page for a check-out report: each list row shows a room title beside its check-in and
 		/// check-out photos, and tapping the row runs the page's ViewRoomCommand for that room.
 		/// </summary>
-		public Checkout ()
+		private void LoadDataTemplate ()
 		{
-			this.InitializeComponent ();
-
 			ListView.ItemTemplate = new DataTemplate(() =>
 			{
 				var tapGesture = new TapGestureRecognizer();

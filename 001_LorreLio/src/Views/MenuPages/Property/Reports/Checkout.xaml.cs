@@ -1,5 +1,4 @@
 using LorreLio.Abstracts;
-using LorreLio.Controllers;
 using LorreLio.Helpers;
 using LorreLio.Models;
 using LorreLio.Views.Controls;
@@ -16,6 +15,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
         public Checkout()
         {
             InitializeComponent();
+            LoadDataTemplate();
             BindingContext = ViewModelLocator.CheckOutViewModel;
 
             // assign messenger events(sender, filter, callback)
@@ -131,7 +131,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             // still equals it exactly; anything the user typed is left alone.
             if (c.Text == "SUMMARY COMMENT")
             {
-                c.Focused += C_Focused;
+                c.Focused -= C_Focused;
                 c.Text = "";
             }
         }

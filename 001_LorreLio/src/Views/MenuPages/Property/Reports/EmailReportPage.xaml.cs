@@ -1,6 +1,4 @@
 using LorreLio.Helpers;
-using LorreLio.ViewModels.MenuPages.Property;
-using LorreLio.ViewModels.MenuPages.Property.Reports;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

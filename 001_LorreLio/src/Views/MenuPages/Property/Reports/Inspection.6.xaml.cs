@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 
 using Autofac;
@@ -7,10 +6,7 @@ using Autofac;
 using LorreLio.Abstracts;
 using LorreLio.Models;
 using LorreLio.ViewModels;
-using LorreLio.ViewModels.MenuModels.Property.Reports;
-using LorreLio.ViewModels.MenuModels.Property.Views;
 using LorreLio.Helpers;
-using LorreLio.Resx;
 
 using PanCardView;
 using PanCardView.Controls;
@@ -18,7 +14,6 @@ using Xamore.Controls;
 
 namespace LorreLio.Views.MenuPages.Property.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Inspection : BaseContentPage
     {
         /// <summary>
@@ -28,11 +23,6 @@ namespace LorreLio.Views.MenuPages.Property.Reports
         private static readonly Color BoxBackgroundColor = Color.FromHex("#EBEBEB");
         private static readonly Color BoxTextColor = Color.FromHex("#959595");
         private static readonly Color CaptionTextColor = Color.FromHex("#9F9F9F");
-
-        public Inspection ()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// The template calls the factory each time a row is realised, so one template serves every
@@ -113,7 +103,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 IsVerticalSwipeEnabled = false,
                 IsCyclical = false,
                 IsHorizontalOrientation = true,
-                ItemTemplate = CreatePhotoTemplate()
+                ItemTemplate = LoadDataTemplate1()
             };
             photoCarousel.SetBinding(CardsView.ItemsSourceProperty, "PhotoUrls");
 

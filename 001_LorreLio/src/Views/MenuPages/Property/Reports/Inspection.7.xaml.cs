@@ -25,7 +25,6 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                     Content =
                         new Image
                         {
-                            Source = new Binding("PhotoImageSource"),
                             WidthRequest = 450,
                             Aspect = Aspect.AspectFill,
                             HeightRequest = (double)new OnIdiom<double>
@@ -37,6 +36,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                             }
                         }
                 };
+                card.Content.SetBinding(Image.SourceProperty, "PhotoImageSource");
                 return card;
             });
         }

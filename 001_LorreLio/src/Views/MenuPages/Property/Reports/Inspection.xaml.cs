@@ -18,6 +18,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
         public Inspection()
         {
             InitializeComponent();
+            ListView.ItemTemplate = new DataTemplate(CreateRoomCell);
+            PreviousInspectionsView.ItemTemplate = CreateInspectionGroupTemplate();
             // The page and the locator share a single InspectionViewModel. The swipe handler reads
             // that same instance directly.
             BindingContext = ViewModelLocator.InspectionViewModel;
@@ -61,9 +63,9 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 // The delay lets layout settle first, so that the Y positions compared below are
                 // final.
                 await Task.Delay(500);
-                // The search block is found by its Id. If it sits below the requested offset it is
+                // The search block is found by its StyleId. If it sits below the requested offset it is
                 // centred instead, otherwise the view scrolls to the offset itself.
-                var item = InspectionScroll.Children.Where(x => x.Id != null && x.Id.ToString() == "SearchStackId").FirstOrDefault();
+                var item = InspectionScroll.Children.Where(x => x.StyleId == "SearchStackId").FirstOrDefault() as VisualElement;
                 if(item != null)
                 {
                     if(item.Y> arg)
@@ -160,6 +162,12 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             }
         }
 
+        Task UpdateListView(string text)
+        {
+            MessagingCenter.Send<Inspection, string>(this, "UpdateSearch", text);
+            return Task.CompletedTask;
+        }
+
         void C_TextChanged(object sender, TextChangedEventArgs e)
         {
             var editor = sender as Editor;
@@ -187,7 +195,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             // editor.
             if (summaryComment.Text == "SUMMARY COMMENT")
             {
-                summaryComment.Focused += C_Focused;
+                summaryComment.Focused -= C_Focused;
                 summaryComment.Text = "";
             }
         }

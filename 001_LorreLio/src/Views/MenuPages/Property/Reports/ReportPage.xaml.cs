@@ -1,7 +1,5 @@
 using System;
 using LorreLio.Helpers;
-using LorreLio.Service.DataServices;
-using LorreLio.Service.DataServices.Property;
 using Xamarin.Forms;
 
 using LorreLio.ViewModels.Property.Reports;

@@ -86,7 +86,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports.Types
             // cleared on first focus.
             if (editor.Text == "ADDITIONAL COMMENTS")
             {
-                editor.Focused += T_Focused;
+                editor.Focused -= T_Focused;
                 editor.Text = "";
             }
         }

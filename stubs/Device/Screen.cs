@@ -1,0 +1,173 @@
+// Device stand-in: what the phone's screen shows and what a finger does on it. It walks the Xamarin.Forms
+// element tree of the page on top (no renderer draws it), prints the visible elements, and finds the element a
+// `tap`, `type` or `pick` names by its text, x:Name or placeholder.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Device
+{
+    public static class Screen
+    {
+        /// <summary>Rows of list views met on the last walk: the cell's list, group and index.</summary>
+        static readonly Dictionary<Cell, (ListView list, int group, int index)> rows = new Dictionary<Cell, (ListView, int, int)>();
+        static readonly Dictionary<Element, string> names = new Dictionary<Element, string>();
+
+        public static Page Top()
+        {
+            var main = Application.Current?.MainPage;
+            if (main == null) return null;
+            var modal = main.Navigation.ModalStack.LastOrDefault();
+            return Current(modal ?? main);
+        }
+
+        static Page Current(Page page) => page switch
+        {
+            MasterDetailPage md => md.IsPresented ? md.Master : Current(md.Detail),
+            NavigationPage nav => Current(nav.CurrentPage),
+            TabbedPage tabs => Current(tabs.CurrentPage),
+            _ => page
+        };
+
+        /// <summary>The visible elements of <paramref name="root"/> in order, with their depth.</summary>
+        public static List<(Element element, int depth)> Walk(Element root)
+        {
+            var list = new List<(Element, int)>();
+            Visit(root, 0, list);
+            return list;
+        }
+
+        static void Visit(Element e, int depth, List<(Element, int)> list)
+        {
+            if (e is VisualElement v && !v.IsVisible) return;
+            Name(e);
+            list.Add((e, depth));
+            if (e is ListView lv) { VisitRows(lv, depth + 1, list); return; }
+            IEnumerable<Element> kids = e is ViewCell cell ? new Element[] { cell.View } : ((IElementController)e).LogicalChildren;
+            foreach (var child in kids.Where(k => k != null).ToList()) Visit(child, depth + 1, list);
+        }
+
+        static void VisitRows(ListView lv, int depth, List<(Element, int)> list)
+        {
+            var items = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
+            if (lv.IsGroupingEnabled)
+                for (int g = 0; g < items.Count; g++)
+                {
+                    var group = items.GetGroup(g);
+                    if (group.HeaderContent != null) Row(lv, group.HeaderContent, g, -1, depth, list);
+                    for (int i = 0; i < group.Count; i++) Row(lv, group[i], g, i, depth, list);
+                }
+            else
+                for (int i = 0; i < items.Count; i++) Row(lv, items[i], 0, i, depth, list);
+        }
+
+        static void Row(ListView lv, Cell cell, int group, int index, int depth, List<(Element, int)> list)
+        {
+            rows[cell] = (lv, group, index);
+            Visit(cell, depth, list);
+        }
+
+        /// <summary>x:Name of an element, from the generated fields of the XAML class that holds it.</summary>
+        static void Name(Element e)
+        {
+            foreach (var f in e.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (typeof(Element).IsAssignableFrom(f.FieldType) && f.GetCustomAttribute<System.CodeDom.Compiler.GeneratedCodeAttribute>() != null
+                    && f.GetValue(e) is Element named)
+                    names[named] = f.Name;
+        }
+
+        static string NameOf(Element e) => names.TryGetValue(e, out var n) ? n : e.StyleId ?? e.AutomationId;
+
+        public static string Text(Element e) => e switch
+        {
+            Label l => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text,
+            Button b => b.Text,
+            Entry en => en.Text,
+            Editor ed => ed.Text,
+            SearchBar sb => sb.Text,
+            _ => null
+        };
+
+        /// <summary>One line for an element that shows something, or null.</summary>
+        static string Describe(Element e)
+        {
+            string name = NameOf(e);
+            switch (e)
+            {
+                case Label l: return string.IsNullOrEmpty(Text(l)) ? null : Text(l);
+                case Button b: return $"({b.Text ?? name ?? "button"})";
+                case ImageButton ib: return $"({name ?? "image button"})";
+                case Entry en: return $"[entry {name} '{en.Placeholder}'] {(en.IsPassword && en.Text != null ? new string('*', en.Text.Length) : en.Text)}";
+                case Editor ed: return $"[editor {name} '{ed.Placeholder}'] {ed.Text}";
+                case SearchBar sb: return $"[search {name} '{sb.Placeholder}'] {sb.Text}";
+                case Switch sw: return $"[switch {name}] {(sw.IsToggled ? "on" : "off")}";
+                case CheckBox cb: return $"[checkbox {name}] {(cb.IsChecked ? "x" : " ")}";
+                case Picker p: return $"[picker {name} '{p.Title}'] {p.SelectedItem?.ToString() ?? (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")} {{{string.Join("|", p.Items)}}}";
+                case DatePicker dp: return $"[date {name}] {dp.Date:yyyy-MM-dd}";
+                case ListView lv: return $"[list {name}]";
+                case WebView wv: return $"[web] {(wv.Source as UrlWebViewSource)?.Url ?? (wv.Source as HtmlWebViewSource)?.Html}";
+                case SignaturePad.Forms.SignaturePadView pad: return $"[signature {name}] {(pad.IsBlank ? "blank" : "signed")}";
+                case Cell c when rows.ContainsKey(c): return "-";
+                default: return null;
+            }
+        }
+
+        public static string Render()
+        {
+            var page = Top();
+            if (page == null) return "(no page)";
+            rows.Clear();
+            var sb = new StringBuilder($"== {page.Title ?? page.GetType().Name} ==\n");
+            foreach (var (e, depth) in Walk(page))
+            {
+                var line = Describe(e);
+                if (line != null) sb.Append(' ', Math.Min(depth, 12)).Append(line).Append('\n');
+            }
+            if (Application.Current.MainPage is MasterDetailPage md && !md.IsPresented && page.Navigation.ModalStack.Count == 0)
+                sb.Append("menu: ").Append(string.Join(" | ", Walk(md.Master).Select(x => Describe(x.element)).Where(t => t != null && t != "-"))).Append('\n');
+            return sb.ToString();
+        }
+
+        /// <summary>The element a user means by <paramref name="what"/>: exact text or name first, then text that contains it.</summary>
+        public static Element Find(Element root, string what, Func<Element, bool> kind = null)
+        {
+            rows.Clear();
+            var all = Walk(root).Select(x => x.element).Where(e => kind == null || kind(e)).ToList();
+            bool Is(string s) => s != null && string.Equals(s.Trim(), what, StringComparison.OrdinalIgnoreCase);
+            return all.FirstOrDefault(e => Is(NameOf(e)) || Is(Text(e)) || Is((e as Entry)?.Placeholder) || Is((e as Editor)?.Placeholder) || Is((e as Picker)?.Title))
+                ?? all.FirstOrDefault(e => Text(e)?.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        /// <summary>What a finger does: a button clicks, a switch or check box toggles, a view with a tap gesture (or
+        /// one of its parents) is tapped, and otherwise a list row is selected and tapped.</summary>
+        public static bool Tap(Element e)
+        {
+            switch (e)
+            {
+                case Button b: b.SendClicked(); return true;
+                case ImageButton ib: ib.SendClicked(); return true;
+                case Switch sw: sw.IsToggled = !sw.IsToggled; return true;
+                case CheckBox cb: cb.IsChecked = !cb.IsChecked; return true;
+            }
+            for (var p = e; p != null && !(p is Page); p = p.Parent)
+            {
+                if (p is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                {
+                    tap.SendTapped(view);
+                    return true;
+                }
+                if (p is Cell cell && rows.TryGetValue(cell, out var row))
+                {
+                    row.list.NotifyRowTapped(row.group, row.index, cell);
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
