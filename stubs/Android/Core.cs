@@ -1,7 +1,6 @@
 // Stand-in for the Android host (Mono.Android): Java.Lang.Object, Context, Intent, Bundle, Activity and permissions,
 // as plain headless classes. Not the real thing: the "host hooks" below let a host program play the OS.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Android.Content;
@@ -18,23 +17,8 @@ namespace Java.Lang
     }
 }
 
-namespace Java.IO
-{
-    public class FileDescriptor : Java.Lang.Object
-    {
-        public string Path { get; }
-        public FileDescriptor(string path = null) { Path = path; }
-    }
-}
-
-namespace Java.Net
-{
-    public class URL : Java.Lang.Object
-    {
-        public URL(string spec) { Spec = spec; }
-        public string Spec { get; }
-    }
-}
+namespace Java.IO { public class FileDescriptor : Java.Lang.Object { } }
+namespace Java.Net { public class URL : Java.Lang.Object { } }
 
 namespace Android
 {
@@ -64,12 +48,10 @@ namespace Android.OS
 {
     public class BaseBundle : Java.Lang.Object
     {
-        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        public void PutString(string key, string value) => _values[key] = value;
-        public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
+        readonly System.Collections.Generic.Dictionary<string, string> _strings = new System.Collections.Generic.Dictionary<string, string>();
+        public void PutString(string key, string value) => _strings[key] = value;
+        public string GetString(string key) => _strings.TryGetValue(key, out var v) ? v : null;
     }
-
     public sealed class Bundle : BaseBundle { }
     public sealed class PersistableBundle : BaseBundle { }
 }
@@ -83,7 +65,7 @@ namespace Android.Content
         public static Action<Context, Intent> StartActivity = Launch;
         /// <summary>ContextCompat.CheckSelfPermission calls this; default: Granted.</summary>
         public static Func<Context, string, Permission> CheckSelfPermission = (c, p) => Permission.Granted;
-        /// <summary>ActivityCompat.RequestPermissions calls this; default: answers Granted through OnRequestPermissionsResult.</summary>
+        /// <summary>ActivityCompat.RequestPermissions calls this; default: answers through OnRequestPermissionsResult with what CheckSelfPermission says.</summary>
         public static Action<Android.App.Activity, string[], int> RequestPermissions = (a, p, code) =>
             Post(() => a.OnRequestPermissionsResult(code, p, p.Select(x => CheckSelfPermission(a, x)).ToArray()));
         /// <summary>The activity on top (last one resumed and not destroyed).</summary>
@@ -165,10 +147,10 @@ namespace Android.App
         public virtual void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState) => OnCreate(savedInstanceState);
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
-        protected virtual void OnResume() { HostHooks.Current = this; }
+        protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { if (HostHooks.Current == this) HostHooks.Current = null; }
+        protected virtual void OnDestroy() { }
         public virtual void OnBackPressed() => Finish();
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults) { }
         public virtual void Finish() => IsFinishing = true;
@@ -180,10 +162,10 @@ namespace Android.App
         public void HostCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
         public void HostStart() => OnStart();
         public void HostRestart() => OnRestart();
-        public void HostResume() => OnResume();
+        public void HostResume() { OnResume(); HostHooks.Current = this; }
         public void HostPause() => OnPause();
         public void HostStop() => OnStop();
         public void HostBackPressed() => OnBackPressed();
-        public void HostDestroy() { IsDestroyed = true; OnDestroy(); }
+        public void HostDestroy() { IsDestroyed = true; OnDestroy(); if (HostHooks.Current == this) HostHooks.Current = null; }
     }
 }

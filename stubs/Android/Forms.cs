@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -109,7 +108,8 @@ namespace Xamarin.Forms.Platform.Android
             return await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore(IsolatedStorageFile.GetUserStoreForApplication());
+        // Only image caching asks for it, and headless no image is loaded.
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage headless");
 
         public void OpenUriAction(Uri uri) => Console.Out.WriteLine($"[open] {uri.OriginalString}");
 
@@ -155,20 +155,6 @@ namespace Xamarin.Forms.Platform.Android
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
     }
 
-    class IsolatedStore : IIsolatedStorageFile
-    {
-        readonly IsolatedStorageFile _store;
-        public IsolatedStore(IsolatedStorageFile store) { _store = store; }
-        public Task CreateDirectoryAsync(string path) { _store.CreateDirectory(path); return Task.CompletedTask; }
-        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(_store.DirectoryExists(path));
-        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(_store.FileExists(path));
-        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(_store.GetLastWriteTime(path));
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
-            Task.FromResult<Stream>(_store.OpenFile(path, mode, access));
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
-            Task.FromResult<Stream>(_store.OpenFile(path, mode, access, share));
-    }
-
     /// <summary>Headless: LoadApplication makes the app current and the activity's lifecycle drives
     /// SendStart/SendSleep/SendResume as the real one does; no platform or renderers are built.</summary>
     public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
@@ -210,16 +196,10 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementChangedEventArgs : ElementChangedEventArgs<VisualElement>
-    {
-        public VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : base(oldElement, newElement) { }
-    }
-
     public interface IVisualElementRenderer : IRegisterable, IDisposable
     {
         VisualElement Element { get; }
         AView View { get; }
-        event EventHandler<VisualElementChangedEventArgs> ElementChanged;
         void SetElement(VisualElement element);
     }
 
@@ -236,12 +216,10 @@ namespace Xamarin.Forms.Platform.Android
     public abstract class VisualElementRenderer<TElement> : FormsViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) : base(context) { }
-        [Obsolete("This constructor is obsolete as of version 2.5. Please use VisualElementRenderer(Context) instead.")]
-        protected VisualElementRenderer() : base(Forms.Context) { }
+        [Obsolete] protected VisualElementRenderer() : base(Forms.Context) { }
 
         public TElement Element { get; private set; }
         protected bool AutoPackage { get; set; } = true;
-        public event EventHandler<VisualElementChangedEventArgs> ElementChanged;
         VisualElement IVisualElementRenderer.Element => Element;
         AView IVisualElementRenderer.View => this;
 
@@ -260,9 +238,7 @@ namespace Xamarin.Forms.Platform.Android
             OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
         }
 
-        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) =>
-            ElementChanged?.Invoke(this, new VisualElementChangedEventArgs(e.OldElement, e.NewElement));
-
+        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
 
         protected override void Dispose(bool disposing)
@@ -275,8 +251,7 @@ namespace Xamarin.Forms.Platform.Android
     public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
     {
         protected ViewRenderer(Context context) : base(context) { }
-        [Obsolete("This constructor is obsolete as of version 2.5. Please use ViewRenderer(Context) instead.")]
-        protected ViewRenderer() { }
+        [Obsolete] protected ViewRenderer() { }
 
         public TNativeView Control { get; private set; }
         protected virtual TNativeView CreateNativeControl() => default;
@@ -295,17 +270,10 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public abstract class ViewRenderer : ViewRenderer<View, AView>
-    {
-        protected ViewRenderer(Context context) : base(context) { }
-        [Obsolete] protected ViewRenderer() { }
-    }
-
     public class ButtonRenderer : ViewRenderer<Button, global::Android.Widget.Button>
     {
         public ButtonRenderer(Context context) : base(context) { }
-        [Obsolete("This constructor is obsolete as of version 2.5. Please use ButtonRenderer(Context) instead.")]
-        public ButtonRenderer() { }
+        [Obsolete] public ButtonRenderer() { }
         protected override global::Android.Widget.Button CreateNativeControl() => new global::Android.Widget.Button(Context);
     }
 
@@ -318,24 +286,21 @@ namespace Xamarin.Forms.Platform.Android
     public class EntryRenderer : EntryRendererBase<FormsEditText>
     {
         public EntryRenderer(Context context) : base(context) { }
-        [Obsolete("This constructor is obsolete as of version 2.5. Please use EntryRenderer(Context) instead.")]
-        public EntryRenderer() { }
+        [Obsolete] public EntryRenderer() { }
         protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
     }
 
     public class PickerRenderer : ViewRenderer<Picker, global::Android.Widget.EditText>
     {
         public PickerRenderer(Context context) : base(context) { }
-        [Obsolete("This constructor is obsolete as of version 2.5. Please use PickerRenderer(Context) instead.")]
-        public PickerRenderer() { }
+        [Obsolete] public PickerRenderer() { }
         protected override global::Android.Widget.EditText CreateNativeControl() => new global::Android.Widget.EditText(Context);
     }
 
     public class PageRenderer : VisualElementRenderer<Page>
     {
         public PageRenderer(Context context) : base(context) { }
-        [Obsolete("This constructor is obsolete as of version 2.5. Please use PageRenderer(Context) instead.")]
-        public PageRenderer() { }
+        [Obsolete] public PageRenderer() { }
     }
 
     public static class ContextExtensions

@@ -1,5 +1,5 @@
 // Stand-in for the Android host (Mono.Android, AndroidX): runtime, OS, resources, views, widgets, graphics and media
-// members that 002_LorreLioDroid calls. Headless: nothing draws; views only keep the values set on them.
+// members that 002_LorreLioDroid calls. Headless: nothing draws; drawing members are no-ops.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,10 +10,7 @@ using Android.Graphics.Drawables;
 
 namespace Java.IO
 {
-    public class FileNotFoundException : System.IO.IOException
-    {
-        public FileNotFoundException(string message) : base(message) { }
-    }
+    public class FileNotFoundException : System.IO.IOException { public FileNotFoundException(string message) : base(message) { } }
 }
 
 namespace Android.Runtime
@@ -41,10 +38,7 @@ namespace Android.Runtime
         }
     }
 
-    public static class ResourceIdManager
-    {
-        public static void UpdateIdValues() { }
-    }
+    public static class ResourceIdManager { public static void UpdateIdValues() { } }
 }
 
 namespace Android.Util
@@ -66,14 +60,8 @@ namespace Android.Util
 namespace Android.OS
 {
     public enum BuildVersionCodes { Lollipop = 21, Q = 29, R = 30, S = 31, Tiramisu = 33 }
-
-    public static class Build
-    {
-        public static class VERSION { public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu; }
-    }
-
-    [Flags]
-    public enum WakeLockFlags { Partial = 1, Full = 26, AcquireCausesWakeup = 268435456, OnAfterRelease = 536870912 }
+    public static class Build { public static class VERSION { public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu; } }
+    [Flags] public enum WakeLockFlags { Partial = 1, Full = 26, AcquireCausesWakeup = 268435456, OnAfterRelease = 536870912 }
 
     public class PowerManager : Java.Lang.Object
     {
@@ -94,23 +82,18 @@ namespace Android.Content.Res
     {
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
         public Drawable GetDrawable(int id) => throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
-
-        public class NotFoundException : Exception
-        {
-            public NotFoundException(string message) : base(message) { }
-        }
+        public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
     }
 
     public class AssetFileDescriptor : Java.Lang.Object
     {
-        public AssetFileDescriptor(Java.IO.FileDescriptor fd, long startOffset, long length)
-        { FileDescriptor = fd; StartOffset = startOffset; Length = length; }
+        public AssetFileDescriptor(Java.IO.FileDescriptor fd, long startOffset, long length) { FileDescriptor = fd; StartOffset = startOffset; Length = length; }
         public Java.IO.FileDescriptor FileDescriptor { get; }
         public long StartOffset { get; }
         public long Length { get; }
     }
 
-    /// <summary>The package's assets: headless, the files under an "Assets" folder beside the program.</summary>
+    /// <summary>The package's assets: headless, the files under the folder HostRoot (default "Assets" beside the program).</summary>
     public class AssetManager : Java.Lang.Object
     {
         public static string HostRoot = System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
@@ -119,7 +102,7 @@ namespace Android.Content.Res
         {
             var path = System.IO.Path.Combine(HostRoot, fileName);
             if (!File.Exists(path)) throw new Java.IO.FileNotFoundException(fileName);
-            return new AssetFileDescriptor(new Java.IO.FileDescriptor(path), 0, new FileInfo(path).Length);
+            return new AssetFileDescriptor(new Java.IO.FileDescriptor(), 0, new FileInfo(path).Length);
         }
     }
 }
@@ -136,13 +119,13 @@ namespace Android.Views.InputMethods
 
 namespace Android.Views
 {
-    [Flags] public enum WindowManagerFlags { Fullscreen = 1024, KeepScreenOn = 128 }
+    [Flags] public enum WindowManagerFlags { KeepScreenOn = 128, Fullscreen = 1024 }
     [Flags] public enum SoftInput { StateHidden = 2, AdjustResize = 16, AdjustPan = 32 }
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0, CenterHorizontal = 1, Left = 3, Right = 5, CenterVertical = 16, Top = 48, Bottom = 80,
-        Center = 17, Start = 8388611, End = 8388613
+        NoGravity = 0, CenterHorizontal = 1, Left = 3, Right = 5, CenterVertical = 16, Center = 17, Top = 48, Bottom = 80,
+        Start = 8388611, End = 8388613
     }
 
     public class Window : Java.Lang.Object
@@ -154,11 +137,7 @@ namespace Android.Views
 
     public class ContextThemeWrapper : ContextWrapper { }
 
-    public class ViewTreeObserver : Java.Lang.Object
-    {
-        public event EventHandler GlobalLayout;
-        internal void DispatchGlobalLayout(View v) => GlobalLayout?.Invoke(v, EventArgs.Empty);
-    }
+    public class ViewTreeObserver : Java.Lang.Object { public event EventHandler GlobalLayout; }
 
     public class View : Java.Lang.Object
     {
@@ -170,23 +149,15 @@ namespace Android.Views
         public ViewTreeObserver ViewTreeObserver { get; } = new ViewTreeObserver();
         public ViewGroup Parent { get; internal set; }
         public View RootView => Parent == null ? this : Parent.RootView;
-        public int Left { get; private set; }
-        public int Top { get; private set; }
-        public int Width { get; private set; }
         public int Height { get; private set; }
-        public int PaddingLeft { get; private set; }
-        public int PaddingTop { get; private set; }
-        public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-        public virtual void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
-        public virtual void SetPadding(int left, int top, int right, int bottom)
-        { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
-        public void Layout(int l, int t, int r, int b) { Left = l; Top = t; Width = r - l; Height = b - t; ViewTreeObserver.DispatchGlobalLayout(this); }
-        public virtual void RequestLayout() { }
+        public void SetBackgroundColor(Color color) { }
+        public void SetPadding(int left, int top, int right, int bottom) { }
+        public void Layout(int l, int t, int r, int b) => Height = b - t;
+        public void RequestLayout() { }
         public void GetWindowVisibleDisplayFrame(Rect outRect)
         {
-            var m = Context?.Resources.DisplayMetrics ?? new Android.Util.DisplayMetrics();
-            outRect.Set(0, 0, m.WidthPixels, m.HeightPixels);
+            var m = Context.Resources.DisplayMetrics;
+            outRect.Right = m.WidthPixels; outRect.Bottom = m.HeightPixels;
         }
     }
 
@@ -196,20 +167,16 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
         public int ChildCount => _children.Count;
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
-        public virtual void AddView(View child) { _children.Add(child); child.Parent = this; }
+        public void AddView(View child) { _children.Add(child); child.Parent = this; }
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1, WrapContent = -2;
             public LayoutParams(int width, int height) { Width = width; Height = height; }
             public int Width { get; set; }
             public int Height { get; set; }
         }
 
-        public class MarginLayoutParams : LayoutParams
-        {
-            public MarginLayoutParams(int width, int height) : base(width, height) { }
-        }
+        public class MarginLayoutParams : LayoutParams { public MarginLayoutParams(int width, int height) : base(width, height) { } }
     }
 
     public interface ISurfaceHolderCallback
@@ -219,24 +186,14 @@ namespace Android.Views
         void SurfaceDestroyed(ISurfaceHolder holder);
     }
 
-    public interface ISurfaceHolder
-    {
-        void AddCallback(ISurfaceHolderCallback callback);
-        void RemoveCallback(ISurfaceHolderCallback callback);
-    }
+    public interface ISurfaceHolder { void AddCallback(ISurfaceHolderCallback callback); }
 
     public class SurfaceView : View
     {
         public SurfaceView(Context context) : base(context) { }
-        public ISurfaceHolder Holder { get; } = new SurfaceHolder();
-
-        // Headless there is no surface: callbacks are kept and never called.
-        class SurfaceHolder : ISurfaceHolder
-        {
-            readonly List<ISurfaceHolderCallback> _callbacks = new List<ISurfaceHolderCallback>();
-            public void AddCallback(ISurfaceHolderCallback callback) => _callbacks.Add(callback);
-            public void RemoveCallback(ISurfaceHolderCallback callback) => _callbacks.Remove(callback);
-        }
+        public ISurfaceHolder Holder { get; } = new NoSurface();
+        // Headless there is no surface, so callbacks are never called.
+        class NoSurface : ISurfaceHolder { public void AddCallback(ISurfaceHolderCallback callback) { } }
     }
 }
 
@@ -249,34 +206,20 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
         public GravityFlags Gravity { get; set; }
         public Android.Text.InputTypes InputType { get; set; }
-        public string Text { get; set; }
-        public Color CurrentTextColor { get; private set; }
-        public bool SelectAllOnFocus { get; private set; }
-        public void SetSelectAllOnFocus(bool selectAllOnFocus) => SelectAllOnFocus = selectAllOnFocus;
-        public void SetTextColor(Color color) => CurrentTextColor = color;
-        public void SetHeight(int pixels) => LayoutParameters = new ViewGroup.LayoutParams(LayoutParameters?.Width ?? ViewGroup.LayoutParams.WrapContent, pixels);
+        public void SetSelectAllOnFocus(bool selectAllOnFocus) { }
+        public void SetTextColor(Color color) { }
+        public void SetHeight(int pixels) { }
     }
 
     public class EditText : TextView { public EditText(Context context) : base(context) { } }
     public class Button : TextView { public Button(Context context) : base(context) { } }
-
-    public class ImageView : View
-    {
-        public ImageView(Context context) : base(context) { }
-        public Drawable Drawable { get; private set; }
-        public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
-    }
-
+    public class ImageView : View { public ImageView(Context context) : base(context) { } public void SetImageDrawable(Drawable drawable) { } }
     public class VideoView : SurfaceView { public VideoView(Context context) : base(context) { } }
 
     public class FrameLayout : ViewGroup
     {
         public FrameLayout(Context context) : base(context) { }
-
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height) { }
-        }
+        public new class LayoutParams : ViewGroup.MarginLayoutParams { public LayoutParams(int width, int height) : base(width, height) { } }
     }
 }
 
@@ -290,52 +233,30 @@ namespace Android.Graphics
         public Color(int argb) { _argb = argb; }
         public Color(byte r, byte g, byte b, byte a) { _argb = a << 24 | r << 16 | g << 8 | b; }
         public byte A => (byte)(_argb >> 24);
-        public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
-        public byte B => (byte)_argb;
-        public int ToArgb() => _argb;
         public static Color Transparent => new Color(0);
         public static implicit operator int(Color c) => c._argb;
 
         /// <summary>#RRGGBB or #AARRGGBB, as Android's Color.parseColor.</summary>
         public static Color ParseColor(string colorString)
         {
-            if (colorString == null || colorString.Length is not (7 or 9) || colorString[0] != '#')
-                throw new ArgumentException("Unknown color");
+            if (colorString == null || colorString.Length is not (7 or 9) || colorString[0] != '#') throw new ArgumentException("Unknown color");
             var v = Convert.ToUInt32(colorString.Substring(1), 16);
             return new Color((int)(colorString.Length == 7 ? v | 0xFF000000 : v));
         }
     }
 
-    public class Rect : Java.Lang.Object
-    {
-        public int Left, Top, Right, Bottom;
-        public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-    }
-
+    public class Rect : Java.Lang.Object { public int Left, Top, Right, Bottom; }
     public class ColorFilter : Java.Lang.Object { }
+    public class LightingColorFilter : ColorFilter { public LightingColorFilter(int mul, int add) { } }
+    public class Matrix : Java.Lang.Object { public bool PreRotate(float degrees) => true; }
 
-    public class LightingColorFilter : ColorFilter
-    {
-        public LightingColorFilter(int mul, int add) { ColorMultiply = mul; ColorAdd = add; }
-        public int ColorMultiply { get; }
-        public int ColorAdd { get; }
-    }
-
-    public class Matrix : Java.Lang.Object
-    {
-        public float Rotation { get; private set; }
-        public bool PreRotate(float degrees) { Rotation = (Rotation + degrees) % 360; return true; }
-    }
-
-    /// <summary>Headless bitmap: keeps the encoded bytes it was decoded from; there is no codec or pixel buffer.</summary>
+    /// <summary>Headless bitmap: keeps the encoded bytes it was decoded from; there is no codec, so nothing is re-encoded.</summary>
     public class Bitmap : Java.Lang.Object
     {
         byte[] _encoded;
         internal Bitmap(byte[] encoded) { _encoded = encoded; }
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public bool IsRecycled => _encoded == null;
         public void Recycle() => _encoded = null;
 
         public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter) =>
@@ -343,27 +264,21 @@ namespace Android.Graphics
 
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            if (IsRecycled) throw new InvalidOperationException("Can't compress a recycled bitmap");
+            if (_encoded == null) throw new InvalidOperationException("Can't compress a recycled bitmap");
             stream.Write(_encoded, 0, _encoded.Length);
             return true;
         }
 
         public sealed class CompressFormat : Java.Lang.Object
         {
-            CompressFormat() { }
             public static readonly CompressFormat Jpeg = new CompressFormat(), Png = new CompressFormat(), Webp = new CompressFormat();
         }
     }
 
     public class BitmapFactory : Java.Lang.Object
     {
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts) =>
-            new Bitmap(new ArraySegment<byte>(data, offset, length).ToArray());
-
-        public class Options : Java.Lang.Object
-        {
-            public bool InPurgeable { get; set; }
-        }
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts) => new Bitmap(data[offset..(offset + length)]);
+        public class Options : Java.Lang.Object { public bool InPurgeable { get; set; } }
     }
 }
 
@@ -372,26 +287,15 @@ namespace Android.Graphics.Drawables
     public abstract class Drawable : Java.Lang.Object
     {
         public virtual int Alpha { get; set; } = 255;
-        public ColorFilter ColorFilter { get; private set; }
         public virtual Drawable Mutate() => this;
-        public void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
-    }
-
-    public class ColorDrawable : Drawable
-    {
-        public ColorDrawable(Color color) { Color = color; }
-        public Color Color { get; }
+        public void SetColorFilter(ColorFilter colorFilter) { }
     }
 
     public class GradientDrawable : Drawable
     {
-        public int Color { get; private set; }
-        public float CornerRadius { get; private set; }
-        public int StrokeWidth { get; private set; }
-        public int StrokeColor { get; private set; }
-        public void SetColor(int argb) => Color = argb;
-        public void SetCornerRadius(float radius) => CornerRadius = radius;
-        public void SetStroke(int width, int color) { StrokeWidth = width; StrokeColor = color; }
+        public void SetColor(int argb) { }
+        public void SetCornerRadius(float radius) { }
+        public void SetStroke(int width, int color) { }
     }
 }
 
@@ -427,8 +331,7 @@ namespace AndroidX.Core.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
-        public static Permission CheckSelfPermission(Context context, string permission) =>
-            HostHooks.CheckSelfPermission(context, permission);
+        public static Permission CheckSelfPermission(Context context, string permission) => HostHooks.CheckSelfPermission(context, permission);
     }
 }
 
@@ -441,12 +344,5 @@ namespace AndroidX.Core.App
     }
 }
 
-namespace AndroidX.Fragment.App
-{
-    public class FragmentActivity : Android.App.Activity { }
-}
-
-namespace AndroidX.AppCompat.App
-{
-    public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity { }
-}
+namespace AndroidX.Fragment.App { public class FragmentActivity : Android.App.Activity { } }
+namespace AndroidX.AppCompat.App { public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity { } }

@@ -100,7 +100,7 @@ namespace Device
             switch (e)
             {
                 case Label l: return string.IsNullOrEmpty(Text(l)) ? null : Text(l);
-                case Button b: return $"({b.Text ?? name ?? "button"})";
+                case Button b: return $"({b.Text ?? name ?? "button"}{(b.IsEnabled ? "" : ", disabled")})";
                 case ImageButton ib: return $"({name ?? "image button"})";
                 case Entry en: return $"[entry {name} '{en.Placeholder}'] {(en.IsPassword && en.Text != null ? new string('*', en.Text.Length) : en.Text)}";
                 case Editor ed: return $"[editor {name} '{ed.Placeholder}'] {ed.Text}";
@@ -129,17 +129,20 @@ namespace Device
                 if (line != null) sb.Append(' ', Math.Min(depth, 12)).Append(line).Append('\n');
             }
             if (Application.Current.MainPage is MasterDetailPage md && !md.IsPresented && page.Navigation.ModalStack.Count == 0)
-                sb.Append("menu: ").Append(string.Join(" | ", Walk(md.Master).Select(x => Describe(x.element)).Where(t => t != null && t != "-"))).Append('\n');
+                sb.Append("menu: ").Append(string.Join(" | ", Walk(md.Master).Where(x => !(x.element is ListView)).Select(x => Describe(x.element)).Where(t => t != null && t != "-"))).Append('\n');
             return sb.ToString();
         }
 
-        /// <summary>The element a user means by <paramref name="what"/>: exact text or name first, then text that contains it.</summary>
+        /// <summary>The element a user means by <paramref name="what"/>: its exact text or name first (buttons before other
+        /// views when only the case differs), then text that contains it.</summary>
         public static Element Find(Element root, string what, Func<Element, bool> kind = null)
         {
             rows.Clear();
             var all = Walk(root).Select(x => x.element).Where(e => kind == null || kind(e)).ToList();
-            bool Is(string s) => s != null && string.Equals(s.Trim(), what, StringComparison.OrdinalIgnoreCase);
-            return all.FirstOrDefault(e => Is(NameOf(e)) || Is(Text(e)) || Is((e as Entry)?.Placeholder) || Is((e as Editor)?.Placeholder) || Is((e as Picker)?.Title))
+            bool Names(Element e, StringComparison c) => new[] { NameOf(e), Text(e), (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, (e as Picker)?.Title }
+                .Any(s => s != null && string.Equals(s.Trim(), what, c));
+            return all.FirstOrDefault(e => Names(e, StringComparison.Ordinal))
+                ?? all.OrderBy(e => e is Button ? 0 : 1).FirstOrDefault(e => Names(e, StringComparison.OrdinalIgnoreCase))
                 ?? all.FirstOrDefault(e => Text(e)?.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 

@@ -15,6 +15,8 @@ namespace LorreLio.Tests
         int read;
         public string DataFolder { get; }
 
+        public Phone(Backend backend, string dataFolder = null) : this(backend.Url, dataFolder) { }
+
         public Phone(string apiUrl, string dataFolder = null)
         {
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "lorrelio-phone-" + Guid.NewGuid().ToString("N"));
@@ -23,6 +25,7 @@ namespace LorreLio.Tests
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
             };
+            start.Environment["SSL_CERT_FILE"] = LorreLioServer.Azurite.CaBundle;
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) Errors.AppendLine(e.Data); };
             process.BeginErrorReadLine();
@@ -64,6 +67,16 @@ namespace LorreLio.Tests
         }
 
         public string Show() => Do("show");
+
+        /// <summary>Signs in on the sign-in page and waits for the dashboard.</summary>
+        public string SignIn(string email, string password = "Secret123")
+        {
+            Do("type Enter Email " + email);
+            Do("type Enter Password " + password);
+            Do("tap Sign In");
+            Do("wait My Properties");
+            return Show();
+        }
 
         public void Dispose()
         {

@@ -11,7 +11,7 @@ namespace LorreLio.Tests
             var screen = phone.Show();
             Assert.Contains("== Login ==", screen);
             Assert.Contains("[entry txtUsername 'Enter Email']", screen);
-            Assert.Contains("(Sign In)", screen);
+            Assert.Contains("(Sign In, disabled)", screen);
         }
     }
 }
