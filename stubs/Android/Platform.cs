@@ -137,7 +137,11 @@ namespace Android.Views
 
     public class ContextThemeWrapper : ContextWrapper { }
 
-    public class ViewTreeObserver : Java.Lang.Object { public event EventHandler GlobalLayout; }
+    public class ViewTreeObserver : Java.Lang.Object
+    {
+        public event EventHandler GlobalLayout;
+        internal void DispatchGlobalLayout(View view) => GlobalLayout?.Invoke(view, EventArgs.Empty);
+    }
 
     public class View : Java.Lang.Object
     {
@@ -152,7 +156,7 @@ namespace Android.Views
         public int Height { get; private set; }
         public void SetBackgroundColor(Color color) { }
         public void SetPadding(int left, int top, int right, int bottom) { }
-        public void Layout(int l, int t, int r, int b) => Height = b - t;
+        public void Layout(int l, int t, int r, int b) { Height = b - t; ViewTreeObserver.DispatchGlobalLayout(this); }
         public void RequestLayout() { }
         public void GetWindowVisibleDisplayFrame(Rect outRect)
         {

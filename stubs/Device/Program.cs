@@ -13,7 +13,7 @@ namespace Device
     public static class Program
     {
         static readonly string Help = "actions: show | tap <text or name> | type <name or placeholder> <text> | enter <name> | pick <picker> <item>"
-            + " | menu <title> | back | draw [pad] x,y x,y ... | network on|off | wait <text> | quit; a pending dialog takes the next line as its answer";
+            + " | menu <title> | back | draw [pad] x,y x,y ... | pull [list] | network on|off | wait <text> | quit; a pending dialog takes the next line as its answer";
 
         public static int Main(string[] args)
         {
@@ -42,9 +42,11 @@ namespace Device
                 activity.HostResume();
             });
             bool ended = false;
+            // Once the app is quiet, the page on screen is told it appears (Android's renderers do it when it comes on screen).
+            void Settle() { ui.WaitQuiet(); ui.Post(Appear); ui.WaitQuiet(); }
             var reader = new System.Threading.Thread(() =>
             {
-                ui.WaitQuiet();
+                Settle();
                 Console.Write("> ");
                 string line;
                 while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
@@ -52,7 +54,7 @@ namespace Device
                     var input = line;
                     ui.Post(() => Act(ui, input));
                     System.Threading.Thread.Sleep(50);
-                    ui.WaitQuiet();
+                    Settle();
                     Console.Write("> ");
                 }
                 ended = true;
@@ -64,11 +66,27 @@ namespace Device
             return 0;
         }
 
+        static Page shown;
+
+        /// <summary>The page on screen (the top modal, else the detail's current page) appears; the one it replaced disappears.</summary>
+        static void Appear()
+        {
+            var main = Application.Current?.MainPage;
+            Page page = main?.Navigation.ModalStack.LastOrDefault() ?? main;
+            for (var next = page; next != null; next = next switch { MasterDetailPage md => md.Detail, NavigationPage nav => nav.CurrentPage, TabbedPage t => t.CurrentPage, _ => null })
+                page = next;
+            if (page == shown) return;
+            (shown as IPageController)?.SendDisappearing();
+            shown = page;
+            (page as IPageController)?.SendAppearing();
+        }
+
         static void Act(UiThread ui, string line)
         {
             if (Stubs.DeviceInput.TryAnswer(line)) return;
-            var parts = line.Trim().Split(' ', 2);
-            string verb = parts[0].ToLowerInvariant(), rest = parts.Length > 1 ? parts[1].Trim() : "";
+            var parts = line.TrimStart().Split(' ', 2);
+            // Typed text keeps its trailing spaces (a shortcut code expands on "code" and two spaces).
+            string verb = parts[0].Trim().ToLowerInvariant(), rest = parts.Length > 1 ? (verb == "type" ? parts[1].TrimStart() : parts[1].Trim()) : "";
             var page = Screen.Top();
             Element Find(string what, Func<Element, bool> kind = null) =>
                 Screen.Find(page, what, kind) ?? throw new ArgumentException($"nothing on the screen is '{what}'");
@@ -97,6 +115,8 @@ namespace Device
                             Console.WriteLine($"[nothing happens] {rest}");
                         return;
                     case "back":
+                        // An open side menu (a DrawerLayout on Android) closes on Back before the page sees it.
+                        if (Application.Current.MainPage is MasterDetailPage drawer && drawer.IsPresented && page == drawer.Master) { drawer.IsPresented = false; return; }
                         Android.Content.HostHooks.Current?.HostBackPressed();
                         return;
                     case "draw":
@@ -105,6 +125,13 @@ namespace Device
                             ? Find(words[0]) : Screen.Walk(page).Select(x => x.element).OfType<SignaturePad.Forms.SignaturePadView>().FirstOrDefault()
                             ?? throw new ArgumentException("no signature pad on the screen"));
                         pad.Draw(words.Where(w => w.Contains(',')).Select(w => w.Split(',')).Select(xy => new Point(double.Parse(xy[0]), double.Parse(xy[1]))));
+                        return;
+                    case "pull":
+                        // A finger pulling a list down: its refresh starts (IsRefreshing, Refreshing, RefreshCommand).
+                        var list = (ListView)(rest.Length > 0 ? Find(rest, e => e is ListView)
+                            : Screen.Walk(page).Select(x => x.element).OfType<ListView>().FirstOrDefault(l => l.IsPullToRefreshEnabled)) ?? throw new ArgumentException("no list to pull on the screen");
+                        if (list.IsPullToRefreshEnabled) ((IListViewController)list).SendRefreshing();
+                        else Console.WriteLine("[nothing happens] pull");
                         return;
                     case "network":
                         CrossDevice.Network.InternetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.Internet;
@@ -126,17 +153,19 @@ namespace Device
             catch (ArgumentException e) { Console.WriteLine($"[?] {e.Message}"); }
         }
 
-        /// <summary>`type` names the field by x:Name or placeholder (which may hold spaces): the longest start of the
+        /// <summary>`type` names the field by x:Name or placeholder (which may hold spaces), else by the caption above it: the longest start of the
         /// line that names a field on the screen is the field, the rest is the text.</summary>
         static Element FindField(Page page, string rest, bool withText, out string text)
         {
             bool IsField(Element e) => e is Entry || e is Editor || e is SearchBar;
             var words = rest.Split(' ');
-            for (int n = withText ? words.Length - 1 : words.Length; n > 0; n--)
-            {
-                var field = Screen.Find(page, string.Join(" ", words.Take(n)), IsField);
-                if (field != null) { text = string.Join(" ", words.Skip(n)); return field; }
-            }
+            for (int pass = 0; pass < 2; pass++) // a field with neither: the caption (label) just above it names it
+                for (int n = withText ? words.Length - 1 : words.Length; n > 0; n--)
+                {
+                    var key = string.Join(" ", words.Take(n));
+                    var field = pass == 0 ? Screen.Find(page, key, IsField) : Screen.FieldAfter(page, key, IsField);
+                    if (field != null) { text = string.Join(" ", words.Skip(n)); return field; }
+                }
             throw new ArgumentException($"no field '{rest}' on the screen");
         }
 

@@ -55,6 +55,7 @@ namespace Device
         static void VisitRows(ListView lv, int depth, List<(Element, int)> list)
         {
             var items = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
+            if (lv.HeaderElement != null) Visit(lv.HeaderElement, depth, list);
             if (lv.IsGroupingEnabled)
                 for (int g = 0; g < items.Count; g++)
                 {
@@ -64,6 +65,7 @@ namespace Device
                 }
             else
                 for (int i = 0; i < items.Count; i++) Row(lv, items[i], 0, i, depth, list);
+            if (lv.FooterElement != null) Visit(lv.FooterElement, depth, list);
         }
 
         static void Row(ListView lv, Cell cell, int group, int index, int depth, List<(Element, int)> list)
@@ -90,8 +92,35 @@ namespace Device
             Entry en => en.Text,
             Editor ed => ed.Text,
             SearchBar sb => sb.Text,
+            TextCell tc => tc.Text,
             _ => null
         };
+
+        /// <summary>What a user sees of an icon (a button without text, a tappable image): its image file's name.</summary>
+        static string Icon(Element e) => ((e as Button)?.ImageSource ?? (e as ImageButton)?.Source ?? (e as Image)?.Source) is FileImageSource f ? f.File : null;
+
+        /// <summary>The size of a picture shown from bytes (a photo), as its stream gives them.</summary>
+        static long Photo(StreamImageSource s)
+        {
+            using var stream = s.Stream(System.Threading.CancellationToken.None).Result;
+            var bytes = new System.IO.MemoryStream();
+            stream?.CopyTo(bytes);
+            return bytes.Length;
+        }
+
+        /// <summary>What a web view shows of an address: the page's text, loaded as the phone's browser engine would.</summary>
+        static string Browse(UrlWebViewSource source)
+        {
+            if (source?.Url == null) return "";
+            try
+            {
+                using var http = new System.Net.Http.HttpClient();
+                var html = http.GetAsync(source.Url).Result.Content.ReadAsStringAsync().Result;
+                var text = System.Text.RegularExpressions.Regex.Replace(html, @"<(title|script|style)[^>]*>.*?</\1>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline);
+                return " | " + System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
+            }
+            catch (Exception e) { return " | (the page did not load: " + e.GetBaseException().Message + ")"; }
+        }
 
         /// <summary>One line for an element that shows something, or null.</summary>
         static string Describe(Element e)
@@ -100,8 +129,11 @@ namespace Device
             switch (e)
             {
                 case Label l: return string.IsNullOrEmpty(Text(l)) ? null : Text(l);
-                case Button b: return $"({b.Text ?? name ?? "button"}{(b.IsEnabled ? "" : ", disabled")})";
-                case ImageButton ib: return $"({name ?? "image button"})";
+                case Button b: return $"({b.Text ?? name ?? Icon(b) ?? "button"}{(b.IsEnabled ? "" : ", disabled")})";
+                case ImageButton ib: return $"({name ?? Icon(ib) ?? "image button"})";
+                case Image im when im.Source is StreamImageSource photo: return $"[photo] {Photo(photo)} bytes";
+                case Image im when im.GestureRecognizers.Count > 0: return $"({name ?? Icon(im)})";
+                case LorreLio.Views.Controls.IconView iv when iv.GestureRecognizers.Count > 0: return $"({name ?? iv.Source})"; // a tappable icon drawn from its file
                 case Entry en: return $"[entry {name} '{en.Placeholder}'] {(en.IsPassword && en.Text != null ? new string('*', en.Text.Length) : en.Text)}";
                 case Editor ed: return $"[editor {name} '{ed.Placeholder}'] {ed.Text}";
                 case SearchBar sb: return $"[search {name} '{sb.Placeholder}'] {sb.Text}";
@@ -110,9 +142,9 @@ namespace Device
                 case Picker p: return $"[picker {name} '{p.Title}'] {p.SelectedItem?.ToString() ?? (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")} {{{string.Join("|", p.Items)}}}";
                 case DatePicker dp: return $"[date {name}] {dp.Date:yyyy-MM-dd}";
                 case ListView lv: return $"[list {name}]";
-                case WebView wv: return $"[web] {(wv.Source as UrlWebViewSource)?.Url ?? (wv.Source as HtmlWebViewSource)?.Html}";
+                case WebView wv: return $"[web] {(wv.Source as UrlWebViewSource)?.Url ?? (wv.Source as HtmlWebViewSource)?.Html}{Browse(wv.Source as UrlWebViewSource)}";
                 case SignaturePad.Forms.SignaturePadView pad: return $"[signature {name}] {(pad.IsBlank ? "blank" : "signed")}";
-                case Cell c when rows.ContainsKey(c): return "-";
+                case Cell c when rows.ContainsKey(c): return c is TextCell tc ? "- " + tc.Text : "-";
                 default: return null;
             }
         }
@@ -138,12 +170,25 @@ namespace Device
         public static Element Find(Element root, string what, Func<Element, bool> kind = null)
         {
             rows.Clear();
+            // "CHARGE#2": the second element that "CHARGE" names (the rows of a list repeat their fields).
+            var nth = System.Text.RegularExpressions.Regex.Match(what, @"^(.+)#(\d+)$");
+            int skip = nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0;
+            if (nth.Success) what = nth.Groups[1].Value;
             var all = Walk(root).Select(x => x.element).Where(e => kind == null || kind(e)).ToList();
-            bool Names(Element e, StringComparison c) => new[] { NameOf(e), Text(e), (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, (e as Picker)?.Title }
+            // A check box without a name is "checkbox", as `show` prints it.
+            bool Names(Element e, StringComparison c) => new[] { NameOf(e), Text(e), Icon(e), (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, (e as Picker)?.Title, e is CheckBox ? "checkbox" : null }
                 .Any(s => s != null && string.Equals(s.Trim(), what, c));
-            return all.FirstOrDefault(e => Names(e, StringComparison.Ordinal))
-                ?? all.OrderBy(e => e is Button ? 0 : 1).FirstOrDefault(e => Names(e, StringComparison.OrdinalIgnoreCase))
-                ?? all.FirstOrDefault(e => Text(e)?.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0);
+            return all.Where(e => Names(e, StringComparison.Ordinal)).Skip(skip).FirstOrDefault()
+                ?? all.OrderBy(e => e is Button ? 0 : 1).Where(e => Names(e, StringComparison.OrdinalIgnoreCase)).Skip(skip).FirstOrDefault()
+                ?? all.Where(e => Text(e)?.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0).Skip(skip).FirstOrDefault();
+        }
+
+        /// <summary>The first field after the label that reads <paramref name="caption"/>.</summary>
+        public static Element FieldAfter(Element root, string caption, Func<Element, bool> isField)
+        {
+            var all = Walk(root).Select(x => x.element).ToList();
+            var at = all.FindIndex(e => e is Label && string.Equals(Text(e)?.Trim(), caption, StringComparison.OrdinalIgnoreCase));
+            return at < 0 ? null : all.Skip(at + 1).FirstOrDefault(isField);
         }
 
         /// <summary>What a finger does: a button clicks, a switch or check box toggles, a view with a tap gesture (or
@@ -157,6 +202,10 @@ namespace Device
                 case Switch sw: sw.IsToggled = !sw.IsToggled; return true;
                 case CheckBox cb: cb.IsChecked = !cb.IsChecked; return true;
             }
+            // A caption under a tappable icon (a label in the icon's grid column) is one target with it.
+            if (e is Label caption && caption.GestureRecognizers.Count == 0 && caption.Parent is Grid grid && grid.Children.OfType<Image>()
+                .FirstOrDefault(i => Grid.GetColumn(i) == Grid.GetColumn(caption) && i.GestureRecognizers.Any(g => g is TapGestureRecognizer)) is Image icon)
+                e = icon;
             for (var p = e; p != null && !(p is Page); p = p.Parent)
             {
                 if (p is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)

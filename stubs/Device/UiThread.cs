@@ -12,6 +12,30 @@ namespace Device
         readonly BlockingCollection<(SendOrPostCallback work, object state)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
         readonly Thread thread = Thread.CurrentThread;
         readonly ManualResetEventSlim quiet = new ManualResetEventSlim();
+        int requests;
+
+        public UiThread()
+        {
+            // The app's own HTTP requests (HttpClient's diagnostic events): the screen is not settled while one is out.
+            DiagnosticListener.AllListeners.Subscribe(new Watch<DiagnosticListener>(l =>
+            {
+                if (l.Name == "HttpHandlerDiagnosticListener")
+                    l.Subscribe(new Watch<System.Collections.Generic.KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref requests);
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref requests);
+                    }), name => name.StartsWith("System.Net.Http.HttpRequestOut"));
+            }));
+        }
+
+        sealed class Watch<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Watch(Action<T> next) => this.next = next;
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
 
         public override void Post(SendOrPostCallback d, object state) { quiet.Reset(); queue.Add((d, state)); }
 
@@ -47,6 +71,7 @@ namespace Device
                     }
                     idle.Restart();
                 }
+                else if (Volatile.Read(ref requests) > 0) idle.Restart();
                 else if (idle.Elapsed > settle && queue.Count == 0)
                 {
                     if (done()) return;

@@ -75,7 +75,7 @@ namespace PanCardView.Controls
                 if (index >= 0)
                     ((CardsView)Parent).SelectedIndex = index;
             };
-            GestureRecognizers.Add(tap);
+            image.GestureRecognizers.Add(tap);
         }
 
         public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }

@@ -73,6 +73,7 @@ namespace LorreLioServer
     static class ReportPage
     {
         static string H(JToken t) => WebUtility.HtmlEncode((string)t ?? "");
+        static string Money(JToken t) => (double?)t is double d && d != 0 ? d.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "";
 
         /// <summary>The stored report as a plain HTML page: property, rooms with each item's condition and photos, wear and tear, signatures.</summary>
         public static string Render(JObject prop, JObject report, Func<JToken, string> itemName)
@@ -92,9 +93,11 @@ namespace LorreLioServer
             }
             if (report["WearAndTear"].Any())
             {
-                sb.Append("<h2>Wear and tear</h2><table border=\"1\"><tr><th>Item</th><th>From</th><th>To</th><th>Charge</th><th>Comments</th></tr>");
+                // The line without an item is the report's summary: its cleaning charge, additional charge and comments.
+                sb.Append("<h2>Wear and tear</h2><table border=\"1\"><tr><th>Item</th><th>From</th><th>To</th><th>Charge</th><th>Additional charge</th><th>Comments</th></tr>");
                 foreach (var w in report["WearAndTear"])
-                    sb.Append($"<tr><td>{WebUtility.HtmlEncode(itemName(w["InventoryId"]))}</td><td>{H(w["ChangeFrom"])}</td><td>{H(w["ChangeTo"])}</td><td>{(w.Value<bool?>("HasCharge") == true ? H(w["Charge"]) : "")}</td><td>{H(w["AdditionalComments"])}</td></tr>");
+                    sb.Append($"<tr><td>{WebUtility.HtmlEncode(Graph.Key(w, "InventoryId") == null ? "Cleaning and additional charges" : itemName(w["InventoryId"]))}</td><td>{H(w["ChangeFrom"])}</td><td>{H(w["ChangeTo"])}</td>")
+                      .Append($"<td>{Money(w["Charge"])}</td><td>{Money(w["AdditionalCharge"])}</td><td>{H(w["AdditionalComments"])}</td></tr>");
                 sb.Append("</table>");
             }
             sb.Append("<h2>Signatures</h2>");

@@ -14,6 +14,7 @@ namespace LorreLio.Interfaces
         /// Returned as IEnumerable, so callers cannot assume a materialised list.
         /// </summary>
         IEnumerable<PropertyContact> List();
+        IEnumerable<PropertyContact> ListAll();
 
         /// <summary>
         /// Looks up by a non-nullable Guid, so callers must hold a real id before asking.

@@ -499,7 +499,9 @@ namespace LorreLio.Service
                 int totalPropertiesCount = PropertiesFromApi.Count();
                 int counter = 0;
 
-                while (counter < totalPropertiesCount)
+                // A property released from the device meanwhile leaves PropertiesSyncingLocally
+                // unwritten, so the loop also ends when no id is left.
+                while (counter < totalPropertiesCount && App.PropertiesSyncingLocally.Any())
                 {
                     try
                     {
@@ -515,7 +517,7 @@ namespace LorreLio.Service
 
                         // First() throws when the chosen UUID has no match in PropertiesFromApi;
                         // the catch logs and toasts but counter does not advance, so the loop
-                        // retries the same id. The loop ends only when counter reaches the
+                        // retries the same id. Otherwise the loop ends when counter reaches the
                         // property count, one step per successful pass.
                         await ProcessUpdateLocalProperty(PropertiesFromApi.Where(p => p.UUID == new Guid(nextToProcess)).First());
 
@@ -734,7 +736,7 @@ namespace LorreLio.Service
                             var propWhereSyncYesOrAppointmentUpcoming = AppointmentSvc.GetpropertiesWithUpcomingAppointmentOrHaveSyncFlag();
                             properties.AddRange(propWhereSyncYesOrAppointmentUpcoming);
                         }
-                        var contactsList = ContSrvc.List().ToList();
+                        var contactsList = ContSrvc.ListAll().ToList();
                         var roomList = RoomSvc.ListAll().ToList();
                         var reportlist = RepSvc.List().ToList();
                         var repInvCondList = RepInvCondSvc.List().ToList();

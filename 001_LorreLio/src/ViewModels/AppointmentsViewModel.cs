@@ -102,10 +102,10 @@ namespace LorreLio.ViewModels
         public void RegisterMessaging()
         {
            // Only messages sent by an AppointmentsViewModel are received; each appearance reloads
-           // with the "Today" range regardless of the picker's index.
+           // the range the picker shows.
            MessagingCenter.Subscribe<AppointmentsViewModel, bool>(this, Messages.AppointmentsAppeared, (sender, arg) =>
            {
-               GetData(0);
+               GetData(RangePickerIndex);
            });
         }
 
@@ -162,6 +162,8 @@ namespace LorreLio.ViewModels
                     MessagingCenter.Send(this, Messages.SubNavTabClickedCheckout, true);
                     break;
                 case "WearTear":
+                    // The reports list runs the wear-and-tear flow, so it must exist to hear the hand-off.
+                    var reportsVM = ViewModelLocator.ReportsViewModel;
                     MessagingCenter.Send(this, Messages.SubNavTabClickedWearAndTear, true);
                     break;
                 // Unknown appointment types send no tab message.

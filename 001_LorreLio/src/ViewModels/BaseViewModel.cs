@@ -26,7 +26,9 @@ namespace LorreLio.ViewModels
 		//There isn't a simple way to implement interfaces statically,
 		//so you have to construct an object instance when copying this into your viewmodel
 		TapLockMixinVars ITapLockMixin.TapLockMixinVars { get; set; }
-		private List<string> roomTypes;
+		// The room types InventoryFilters.GetFilter names; "Basic Room" at 1, the index AddRoomSetup selects with its defaults.
+		private List<string> roomTypes = new List<string> { "Summary Comments", "Basic Room", "Keys", "Utility", "Compliance", "Communal Entrance", "Porch", "Hallway & Stairs", "Kitchen",
+			"Kitchen Utility Room", "Store Room", "Dining Room", "Reception Room", "Conservatory", "Bedroom", "Bathroom", "Study", "Outside Front", "Outside Back", "Garage" };
 		/// <summary>
 		/// [Ignore] keeps SQLite-net from mapping these members as table columns when a derived
 		/// type is stored.

@@ -183,6 +183,8 @@ namespace LorreLio.ViewModels
                     App.DisableBack = true;
 
                     OnPropertyChanged(nameof(PropertyImage));
+                    OnPropertyChanged(nameof(SaveButtonVisible));
+                    OnPropertyChanged(nameof(SaveText));
                     OnPropertyChanged(nameof(IsDirty));
                     OnPropertyChanged(nameof(BackText));
                     OnPropertyChanged(nameof(Step1Visible));

@@ -169,6 +169,8 @@ namespace LorreLio.ViewModels
                 App.DisableBack = true;
 
                 OnPropertyChanged("PropertyImage");
+                OnPropertyChanged("SaveButtonVisible");
+                OnPropertyChanged("SaveText");
                 OnPropertyChanged("SignatureView");
                 OnPropertyChanged("SaveSubHeaderButtonVisible");
                 OnPropertyChanged("SubHeaderSaveText");

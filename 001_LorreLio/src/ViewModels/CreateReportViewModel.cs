@@ -303,7 +303,12 @@ namespace LorreLio.ViewModels
                 WearAndTear();
             });
 
-            MessagingCenter.Subscribe<Views.MenuPages.Property.ViewProperty, bool>(ViewModelLocator.AppointmentsViewModel, Messages.SubNavTabClickedWearAndTear, (sender, arg) =>
+            MessagingCenter.Subscribe<AppointmentsViewModel, bool>(ViewModelLocator.AppointmentsViewModel, Messages.SubNavTabClickedWearAndTear, (sender, arg) =>
+            {
+                WearAndTear();
+            });
+
+            MessagingCenter.Subscribe<LorreLio.ViewModels.Property.Reports.ReportsViewModel, bool>(ViewModelLocator.AppointmentsViewModel, Messages.SubNavTabClickedWearAndTear, (sender, arg) =>
             {
                 WearAndTear();
             });

@@ -237,6 +237,10 @@ namespace LorreLio.ViewModels
         {
             var prop = obj as PropertySummaryViewModel;
 
+            // A clone is a new property, so the account's property limit applies: Add shows the
+            // upgrade toast and opens nothing.
+            if (App.PropertySummaries != null && App.PropertySummaries.Count() >= App.MaxProperties) { Add(obj); return; }
+
             // Contacts, photo and rooms come from the full property in App.YourProperties, not
             // from the summary.
             var mprop = App.YourProperties?.Where(p => p.UUID == prop.PropUUID).FirstOrDefault();
@@ -279,7 +283,7 @@ namespace LorreLio.ViewModels
                     }
                     else
                     {
-                        App.PropertiesSyncingLocally.Remove(item.PropertyUUID);
+                        App.PropertiesSyncingLocally?.Remove(item.PropertyUUID);
                         item.AutoSync = false;
                         item.NeedsSync = false;
 

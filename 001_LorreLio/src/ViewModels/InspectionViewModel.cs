@@ -185,6 +185,8 @@ namespace LorreLio.ViewModels
                     SaveSubHeaderButtonVisible = true;
                     SubHeaderSaveText = "ADD";
                     OnPropertyChanged("PropertyImage");
+                    OnPropertyChanged("SaveButtonVisible");
+                    OnPropertyChanged("SaveText");
                     OnPropertyChanged("SaveSubHeaderButtonVisible");
                     OnPropertyChanged("SubHeaderSaveText");
                     OnPropertyChanged("IsDirty");

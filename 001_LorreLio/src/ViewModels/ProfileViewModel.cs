@@ -75,8 +75,8 @@ namespace LorreLio.ViewModels
             PhotoText = "Add Photo";
             if (App.User != null)
             {
-                // The label depends on whether the user is an agent, and it is set only when a
-                // user exists at construction time.
+                // The label depends on whether the user is an agent; GetData sets it again for the
+                // user it loads.
                 AgencyName = App.User.IsAgent ? "Agency Name" : "Full Name";
             }
             UserImageSource = ImageSource.FromFile("unknown.png");
@@ -150,6 +150,10 @@ namespace LorreLio.ViewModels
                 PhotoText = "Add Photo";
                 await SetImageFileInBackground();
                 SubHeaderTitle = "Edit User Information";
+                AgencyName = App.User.IsAgent ? "Agency Name" : "Full Name";
+                OnPropertyChanged(nameof(AgencyName));
+                OnPropertyChanged(nameof(UserType));
+                OnPropertyChanged(nameof(ShowFirstName));
                 OnPropertyChanged(nameof(SubHeaderTitle));
                 OnPropertyChanged(nameof(ShowSubView));
                 OnPropertyChanged(nameof(FirstName));

@@ -339,9 +339,8 @@ namespace LorreLio.ViewModels.Property
             PropertyImageSource = arg.Image;
             NumberofBeds = arg.Beds.ToString();
             PostCode = arg.Address;
-            // Takes the first landlord contact in the whole contact repository. The query does not
-            // filter by this property's UUID.
-            var Landlord = ContRepo.List().ToList().FirstOrDefault(c => c.ContactType == PropertyContact.ContactTypes.Landlord);
+            // Takes this property's first landlord contact.
+            var Landlord = ContRepo.List().ToList().FirstOrDefault(c => c.ContactType == PropertyContact.ContactTypes.Landlord && c.PropertyUUID == arg.UUID);
             if (Landlord != null)
             {
                 LandlordEmail = Landlord.EmailAddress;
@@ -363,6 +362,7 @@ namespace LorreLio.ViewModels.Property
             OnPropertyChanged("AddressesVisible");
             OnPropertyChanged("PropertyImageSource");
             OnPropertyChanged("NumberofBeds");
+            OnPropertyChanged("NumberofBaths");
             OnPropertyChanged("PostCode");
             OnPropertyChanged("LandlordEmail");
             OnPropertyChanged("LandlordPhone");
@@ -438,9 +438,9 @@ namespace LorreLio.ViewModels.Property
                     ThisProperty.Beds = int.Parse(NumberofBeds);
                     ThisProperty.Bathrooms = int.Parse(NumberofBaths);
 
-                    // Uses the same landlord lookup as the edit screen and does not filter by
-                    // property. If no landlord exists, no landlord contact is created on update.
-                    var landlord = ContRepo.List().ToList().FirstOrDefault(c => c.ContactType == PropertyContact.ContactTypes.Landlord);
+                    // Uses the same landlord lookup as the edit screen (this property's). If no
+                    // landlord exists, no landlord contact is created on update.
+                    var landlord = ContRepo.List().ToList().FirstOrDefault(c => c.ContactType == PropertyContact.ContactTypes.Landlord && c.PropertyUUID == ThisProperty.UUID);
                     if (landlord != null)
                     {
                         // Agents type in the landlord's details; for any other user, the landlord

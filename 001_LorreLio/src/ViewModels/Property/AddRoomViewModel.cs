@@ -216,6 +216,7 @@ namespace LorreLio.ViewModels.Property
             OnPropertyChanged("SubHeading");
             OnPropertyChanged("ShowSubHeading");
             RoomTypeSelectedIndex = 1;
+            OnPropertyChanged("RoomTypeSelectedIndex");
             SetDefaultItems("Basic Room");
             App.Dialogs.HideLoading();
         }

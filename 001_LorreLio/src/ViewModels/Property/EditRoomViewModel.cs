@@ -391,7 +391,8 @@ namespace LorreLio.ViewModels.Property
         {
             // The room's link list is rebuilt from scratch. Ticked items get active links and
             // unticked archived items get archived links. Items that are neither get no link at
-            // all.
+            // all. A link keeps the UUID of the room's stored link to the same item, so the server, which merges by UUID, sees the change.
+            var links = ThisRoom.Inventory;
             ThisRoom.Inventory = new List<PropertyRoomInventory>();
 
             foreach (var item in Inventory.ToList())
@@ -400,6 +401,7 @@ namespace LorreLio.ViewModels.Property
                 {
                     ThisRoom.Inventory.Add(new PropertyRoomInventory()
                     {
+                        UUID = links?.FirstOrDefault(l => l.PropertyInventoryId == item.UUID)?.UUID,
                         PropertyInventoryId = item.UUID.Value,
                         PropertyRoomId = ThisRoom.UUID.Value,
                         Update = true,
@@ -411,6 +413,7 @@ namespace LorreLio.ViewModels.Property
                 {
                     ThisRoom.Inventory.Add(new PropertyRoomInventory()
                     {
+                        UUID = links?.FirstOrDefault(l => l.PropertyInventoryId == item.UUID)?.UUID,
                         PropertyInventoryId = item.UUID.Value,
                         PropertyRoomId = ThisRoom.UUID.Value,
                         Update = true,

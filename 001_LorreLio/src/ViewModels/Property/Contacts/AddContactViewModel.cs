@@ -197,6 +197,7 @@ namespace LorreLio.ViewModels.Property.Contacts
             OnPropertyChanged("ContactImageSource");
             OnPropertyChanged("PhotoBinary");
             OnPropertyChanged("ReportHeader");
+            OnPropertyChanged("ContactTypeSelectedIndex");
         }
 
         /// <summary>

@@ -265,8 +265,8 @@ namespace LorreLio.ViewModels.Property.Contacts
                 existingContact.Name = Name;
                 existingContact.PhoneNumber = PhoneNumber;
                 // The photo path is cleared so that the saved bytes become the only source on the
-                // next load.
-                existingContact.PhotoUrl = "";
+                // next load; a photo already uploaded (no bytes here) keeps its path.
+                if (PhotoBinary != null) existingContact.PhotoUrl = "";
                 existingContact.PhotoBinary = PhotoBinary;
                 existingContact.ContactType = (PropertyContact.ContactTypes)ContactTypeSelectedIndex;
                 existingContact.Address = Address;

@@ -296,6 +296,9 @@ namespace LorreLio.ViewModels.Property.Reports
 
             MessagingCenter.Subscribe<CreateReportViewModel, LorreLio.Models.Property>(this, Messages.WearAndTear, (sender, arg) =>
             {
+                // An appointment's START may name a property other than the one last opened here.
+                ThisProperty = arg;
+                GetData();
                 GenerateWearAndTear();
             });
 
