@@ -90,7 +90,9 @@ namespace LorreLio.ViewModels
         {
             MessagingCenter.Subscribe<AddContactViewModel, PropertyContact>(this, Messages.ContactSaved, (sender, arg) =>
             {
-                ThisProperty.Contacts.Add(arg);
+                // The contacts tab may share this property and have added the contact already.
+                if (!ThisProperty.Contacts.Contains(arg))
+                    ThisProperty.Contacts.Add(arg);
                 Contacts = ThisProperty.Contacts.Where(x => !x.Archived).Select(c => c.Name).ToList();
                 OnPropertyChanged("Contacts");
                 // Index Count - 1 assumes the newly added contact is last in both
@@ -243,6 +245,8 @@ namespace LorreLio.ViewModels
                 };
                 App.DisableBack = true;
 
+                OnPropertyChanged("SaveButtonVisible");
+                OnPropertyChanged("SaveText");
                 OnPropertyChanged("SignatureView");
                 OnPropertyChanged("SaveSubHeaderButtonVisible");
                 OnPropertyChanged("SubHeaderSaveText");

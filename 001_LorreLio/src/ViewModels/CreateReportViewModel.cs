@@ -108,7 +108,7 @@ namespace LorreLio.ViewModels
                 else
                 {
                     //delete old draft
-                    RepRepo.Delete(report.UUID.Value);
+                    DeleteDraft(report);
                     // Other screens are told the report list changed before the new Check In page
                     // opens, so the deleted draft drops out of their lists.
                     MessagingCenter.Send<CreateReportViewModel>(this, Messages.UpdateReports);
@@ -163,7 +163,7 @@ namespace LorreLio.ViewModels
                 else
                 {
                     //delete old draft
-                    RepRepo.Delete(report.UUID.Value);
+                    DeleteDraft(report);
                     MessagingCenter.Send<CreateReportViewModel>(this, Messages.UpdateReports);
                     CheckOut();
                 } 
@@ -216,7 +216,7 @@ namespace LorreLio.ViewModels
                 else
                 {
                     //delete old draft
-                    RepRepo.Delete(report.UUID.Value);
+                    DeleteDraft(report);
                     MessagingCenter.Send<CreateReportViewModel>(this, Messages.UpdateReports);
                     Inspection();
                 }
@@ -340,6 +340,20 @@ namespace LorreLio.ViewModels
                 MessagingCenter.Send<CreateReportViewModel, LorreLio.Models.Property>(this, Messages.InspectionFromDraft, ThisProperty);
                 MessagingCenter.Send<CreateReportViewModel, PropertyReport>(this, Messages.InspectionFromDraft, report);
             }
+        }
+
+        /// <summary>
+        /// Deletes a draft with the item states saved for it, so none of them is later listed as a
+        /// previous inspection.
+        /// </summary>
+        private void DeleteDraft(PropertyReport report)
+        {
+            var states = ViewModelLocator.Resolve<IReportInventoryConditionRepository>();
+            foreach (var s in states.List().Where(s => s.ReportId == report.UUID).ToList())
+            {
+                states.Delete(s.UUID.Value);
+            }
+            RepRepo.Delete(report.UUID.Value);
         }
 
         /// <summary>

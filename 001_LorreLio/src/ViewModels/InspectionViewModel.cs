@@ -70,7 +70,9 @@ namespace LorreLio.ViewModels
             MessagingCenter.Subscribe <AddContactViewModel, PropertyContact>
                 (this, Helpers.Messages.ContactSaved, (sender, arg) =>
                 {
-                    ThisProperty.Contacts.Add(arg);
+                    // The contacts tab may share this property and have added the contact already.
+                    if (!ThisProperty.Contacts.Contains(arg))
+                        ThisProperty.Contacts.Add(arg);
                     Contacts = ThisProperty.Contacts.Where(x => x.Archived == false).Select(c => c.Name).ToList();
                     OnPropertyChanged("Contacts");
 
