@@ -90,7 +90,7 @@ namespace LorreLio.Tests
                     "tap Update Photo", "Choose from Library", photo, "tap ic_keyboard_arrow_down_black_24dp.png", "tap ic_keyboard_arrow_down_black_24dp.png",
                     "type Report Header 1 High Street, Leeds", "type Disclaimer Our own terms", "tap Insert your Logo", "Take Photo", logo })
                     phone.Do(step);
-                Assert.Contains("[toast] Profile saved", Await(phone, "tap ic_check_circle_white_tiny.png", "[toast]"));
+                Assert.Contains("[toast] Profile saved", phone.Await("tap ic_check_circle_white_tiny.png", "[toast]"));
             }
             var user = server.Call(HttpMethod.Put, "admin/users/ann@example.com", new { });
             Assert.Equal(("Acme Lets", "Ann Archer", "07700 900123", "1 High Street, Leeds", "Our own terms"),
@@ -117,7 +117,7 @@ namespace LorreLio.Tests
                 data = phone.DataFolder;
                 phone.Do("type Enter Email ann@example.com");
                 phone.Do("type Enter Password wrong1A");
-                Assert.Contains("[alert] Error: Incorrect Username or Password", Await(phone, "tap Sign In", "[alert]"));
+                Assert.Contains("[alert] Error: Incorrect Username or Password", phone.Await("tap Sign In", "[alert]"));
                 phone.Do("network off");
                 Assert.Contains("[alert] Please check your internet connection", phone.Do("tap Sign In"));
                 phone.Do("network on");
@@ -139,25 +139,15 @@ namespace LorreLio.Tests
             Assert.DoesNotContain("RegFirst", phone.Show());
             foreach (var step in new[] { "type Full Name Ann Other", "type Email ann@example.com", "type Password Other123", "type Confirm Password Other123" })
                 phone.Do(step);
-            Assert.Contains("[alert] Oops!: An account with this email already exists", Await(phone, "tap Register", "[alert]"));
+            Assert.Contains("[alert] Oops!: An account with this email already exists", phone.Await("tap Register", "[alert]"));
             Assert.Contains("== Login ==", phone.Show());
-        }
-
-        /// <summary>The device's output for an action that waits on the server, up to <paramref name="expected"/> (the device may
-        /// go quiet while a request is out).</summary>
-        static string Await(Phone phone, string action, string expected)
-        {
-            var seen = phone.Do(action);
-            for (int i = 0; i < 40 && !seen.Contains(expected); i++) seen += phone.Do("");
-            return seen;
         }
 
         /// <summary>A property of Ann's published on the server (as another device would).</summary>
         static void AddProperty(Backend server, string address)
         {
-            var login = new HttpClient().PostAsync(server.Url + "Token", new StringContent("grant_type=password&username=ann@example.com&password=Secret123")).Result;
             server.Call(HttpMethod.Post, "api/property/addv2", new[] { new { PropUUID = Guid.NewGuid(), Address = address, PropertyType = "Flat" } },
-                (string)Newtonsoft.Json.Linq.JObject.Parse(login.Content.ReadAsStringAsync().Result)["access_token"]);
+                server.Token("ann@example.com"));
         }
 
         static string Png(string pixel)

@@ -38,6 +38,11 @@ namespace LorreLio.Tests
         public void Register(string email, string password = "Secret123", int userType = 1) =>
             Call(HttpMethod.Post, "api/user/add", new { Email = email, Password = password, FirstName = "Ann", LastName = "Lee", UserType = userType });
 
+        /// <summary>A bearer token for the account, as the app's sign-in gets it (Token).</summary>
+        public string Token(string email, string password = "Secret123") =>
+            (string)JToken.Parse(http.PostAsync("Token", new StringContent($"grant_type=password&username={email}&password={password}")).Result
+                .Content.ReadAsStringAsync().Result)["access_token"];
+
         public JArray Outbox() => (JArray)Call(HttpMethod.Get, "admin/outbox");
 
         public void Dispose() => app.StopAsync().Wait();

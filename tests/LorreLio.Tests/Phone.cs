@@ -68,6 +68,22 @@ namespace LorreLio.Tests
 
         public string Show() => Do("show");
 
+        /// <summary>The action, then what the phone says until it has said <paramref name="text"/>: uploads and
+        /// downloads go on after the screen is quiet.</summary>
+        public string Await(string action, string text)
+        {
+            var said = Do(action);
+            Until(() => (said += Do("")).Contains(text));
+            return said;
+        }
+
+        /// <summary>Polls for up to a minute; fails the test if it never holds.</summary>
+        public static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 120 && !done(); i++) Thread.Sleep(500);
+            Xunit.Assert.True(done());
+        }
+
         /// <summary>Signs in on the sign-in page and waits for the dashboard.</summary>
         public string SignIn(string email, string password = "Secret123")
         {

@@ -36,8 +36,7 @@ namespace LorreLio.Tests
         /// <summary>A route of Ann's on the server.</summary>
         static JToken Api(Backend server, string path, object body = null)
         {
-            var login = new HttpClient().PostAsync(server.Url + "Token", new StringContent($"grant_type=password&username={Ann}&password=Secret123")).Result;
-            return server.Call(body == null ? HttpMethod.Get : HttpMethod.Post, path, body, (string)JObject.Parse(login.Content.ReadAsStringAsync().Result)["access_token"]);
+            return server.Call(body == null ? HttpMethod.Get : HttpMethod.Post, path, body, server.Token(Ann));
         }
 
         static JArray Summaries(Backend server, string kind = "") => (JArray)Api(server, $"api/property/get{kind}summariesv2");
@@ -48,13 +47,6 @@ namespace LorreLio.Tests
         {
             using var db = new SQLite.SQLiteConnection(Path.Combine(phone.DataFolder, "syncDb.db3"));
             return db.ExecuteScalar<int>("select count(*) from " + table);
-        }
-
-        /// <summary>Uploads and downloads go on after the screen is quiet.</summary>
-        static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 120 && !done(); i++) Thread.Sleep(500);
-            Assert.True(done());
         }
 
         [Fact]
@@ -86,7 +78,7 @@ namespace LorreLio.Tests
             Assert.Contains("[toast] Property Added", Add(phone));
             Assert.Contains("221B Baker Street", phone.Show());
             Sync(phone);
-            Until(() => Summaries(server).Count == 1);
+            Phone.Until(() => Summaries(server).Count == 1);
             var rooms = Graph(server, Summaries(server)[0])["Rooms"].ToDictionary(r => (string)r["Title"], r => r["Inventory"].Count());
             Assert.Equal(13, rooms.Count);
             Assert.Contains("Communal Entrance", rooms.Keys);
@@ -103,7 +95,7 @@ namespace LorreLio.Tests
             phone.Do("type txtPostCode Annexe, 221B Baker Street");
             Assert.Contains("[toast] Property Added", phone.Do("tap DONE"));
             Sync(phone);
-            Until(() => Summaries(server).Count == 2);
+            Phone.Until(() => Summaries(server).Count == 2);
             var ids = Summaries(server).Select(s => Graph(server, s)["Rooms"].SelectMany(r => r["Inventory"].Select(i => (string)i["UUID"]).Append((string)r["UUID"])).ToList()).ToList();
             Assert.Equal(ids[0].Count, ids[1].Count);
             Assert.Empty(ids[0].Intersect(ids[1]));
@@ -121,7 +113,7 @@ namespace LorreLio.Tests
             phone.Do("type txtLanlordName Rob Stone");
             Assert.Contains("[toast] Property Updated", phone.Do("tap DONE"));
             Sync(phone);
-            Until(() => Summaries(server).Any(s => (int)s["Beds"] == 4));
+            Phone.Until(() => Summaries(server).Any(s => (int)s["Beds"] == 4));
             var landlords = Summaries(server).Select(s => (string)Graph(server, s)["Contacts"].Single(c => (int)c["ContactType"] == 1)["Name"]);
             Assert.Equal(new[] { "Lara Land", "Rob Stone" }, landlords.OrderBy(n => n));
         }
@@ -133,7 +125,7 @@ namespace LorreLio.Tests
             using var phone = Start(server);
             Add(phone);
             Sync(phone);
-            Until(() => Summaries(server).Count == 1);
+            Phone.Until(() => Summaries(server).Count == 1);
             phone.Do("tap 221B Baker Street");
             phone.Do("wait Rooms & Spaces");
             phone.Do("tap 221B Baker Street");
@@ -141,7 +133,7 @@ namespace LorreLio.Tests
             phone.Do("OK");
             Assert.DoesNotContain("Baker", phone.Show());
             Sync(phone);
-            Until(() => Summaries(server, "archived").Count == 1);
+            Phone.Until(() => Summaries(server, "archived").Count == 1);
         }
 
         [Fact]
@@ -151,10 +143,10 @@ namespace LorreLio.Tests
             using var phone = Start(server);
             Add(phone);
             phone.Do("tap Download");
-            Until(() => Rows(phone, "PropertyRooms") == 0);
+            Phone.Until(() => Rows(phone, "PropertyRooms") == 0);
             Assert.Single(Summaries(server));
             phone.Do("tap Download");
-            Until(() => Rows(phone, "PropertyRooms") == 13);
+            Phone.Until(() => Rows(phone, "PropertyRooms") == 13);
         }
 
         [Fact]
@@ -171,10 +163,10 @@ namespace LorreLio.Tests
             phone.Do("Cancel");
             phone.Do("back");
             Sync(phone);
-            Until(() => Summaries(server).Count == 1);
+            Phone.Until(() => Summaries(server).Count == 1);
             server.Call(HttpMethod.Put, "admin/users/" + Ann, new { RestrictedProperties = new[] { Summaries(server)[0]["PropUUID"] } });
             Sync(phone);
-            Until(() => Rows(phone, "RestrictedAccessFlag") == 1);
+            Phone.Until(() => Rows(phone, "RestrictedAccessFlag") == 1);
             phone.Do("tap 221B Baker Street");
             var restricted = phone.Do("wait Reports") + phone.Show();
             Assert.DoesNotContain("Rooms & Spaces", restricted);
@@ -195,7 +187,7 @@ namespace LorreLio.Tests
             phone.Do(photo);
             phone.Do("back");
             Sync(phone);
-            Until(() => ((string)Summaries(server).FirstOrDefault()?["ImageUrl"])?.StartsWith(server.Options.BlobUrl) == true);
+            Phone.Until(() => ((string)Summaries(server).FirstOrDefault()?["ImageUrl"])?.StartsWith(server.Options.BlobUrl) == true);
         }
 
         [Fact]

@@ -19,8 +19,7 @@ namespace LorreLio.Tests
         {
             var server = new Backend();
             server.Register("ann@example.com");
-            var login = new HttpClient().PostAsync(server.Url + "Token", new StringContent("grant_type=password&username=ann@example.com&password=Secret123")).Result;
-            var token = (string)JObject.Parse(login.Content.ReadAsStringAsync().Result)["access_token"];
+            var token = server.Token("ann@example.com");
             var items = server.Call(HttpMethod.Get, "api/user/getv2", null, token)["Inventory"].ToDictionary(i => (string)i["Name"], i => i["UUID"]);
             var photo = new CloudBlobContainer(new Uri((string)server.Call(HttpMethod.Get, "api/user/GetUploadSAS", null, token))).GetBlockBlobReference("walls.png");
             photo.UploadFromByteArrayAsync(new byte[7], 0, 7).Wait();

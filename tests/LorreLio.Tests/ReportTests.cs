@@ -20,8 +20,7 @@ namespace LorreLio.Tests
         {
             var server = new Backend();
             server.Register("bea@example.com");
-            var login = new HttpClient().PostAsync(server.Url + "Token", new StringContent("grant_type=password&username=bea@example.com&password=Secret123")).Result;
-            var token = (string)JObject.Parse(login.Content.ReadAsStringAsync().Result)["access_token"];
+            var token = server.Token("bea@example.com");
             server.Call(HttpMethod.Put, "api/user/updatesettings", new { UseShortCuts = true }, token);
             server.Call(HttpMethod.Post, "api/settings/SyncShortcuts", new[] { new { Tag = "sc", Text = "slightly scuffed" } }, token);
             var items = server.Call(HttpMethod.Get, "api/user/getv2", null, token)["Inventory"].ToDictionary(i => (string)i["Name"], i => i["UUID"]);

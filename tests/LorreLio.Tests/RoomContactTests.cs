@@ -28,8 +28,7 @@ namespace LorreLio.Tests
 
         static JToken Api(Backend server, string path, object body = null)
         {
-            var login = new HttpClient().PostAsync(server.Url + "Token", new StringContent("grant_type=password&username=ann@example.com&password=Secret123")).Result;
-            return server.Call(body == null ? HttpMethod.Get : HttpMethod.Post, path, body, (string)JObject.Parse(login.Content.ReadAsStringAsync().Result)["access_token"]);
+            return server.Call(body == null ? HttpMethod.Get : HttpMethod.Post, path, body, server.Token("ann@example.com"));
         }
 
         /// <summary>SYNCHRONISE NOW; the property as the server holds it once <paramref name="done"/> (the upload runs on after the screen is quiet).</summary>

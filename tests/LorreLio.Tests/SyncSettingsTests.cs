@@ -39,20 +39,6 @@ namespace LorreLio.Tests
         // The Sunday that starts this week, as the app's ranges count.
         static DateTime Sunday => DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
 
-        static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 120 && !done(); i++) Thread.Sleep(500);
-            Assert.True(done());
-        }
-
-        // The action, then what the phone says until it has said the text.
-        static string Await(Phone phone, string action, string text)
-        {
-            var said = phone.Do(action);
-            Until(() => (said += phone.Do("")).Contains(text));
-            return said;
-        }
-
         [Fact]
         public void J28_SeeMyAppointments()
         {
@@ -82,7 +68,7 @@ namespace LorreLio.Tests
             using var phone = SignedIn(server);
             // The property is fetched first; a wear-and-tear appointment opens the chooser of the reference report.
             var chooser = $"[actions] Select reference date: CheckIn ({checkIn:dd MMM yyyy HH:mm:ss}) | Cancel";
-            var said = Do(phone, "menu My Appointments", "pick Today Next 2 weeks") + Await(phone, "tap START", "[actions]");
+            var said = Do(phone, "menu My Appointments", "pick Today Next 2 weeks") + phone.Await("tap START", "[actions]");
             Assert.Contains("Syncing property - please wait", said);
             Assert.Contains(chooser, said);
             Assert.Matches(@"== Inspection ==\s+\(BACK\)\s+1 High Street[\s\S]+Bedroom", Do(phone, "Cancel", "tap START#2", "wait Inspection Report", "show"));
@@ -104,7 +90,7 @@ namespace LorreLio.Tests
                 "pick Contact Type Tenant", "type Name Tom Tenant", "type Email Address tom@example.com", "type Phone Number 07700900123", "tap imgPhoto", "Take Photo", photo,
                 "tap SAVE", "back", "menu SYNCHRONISE NOW", "back");
             JToken Contacts() => Api(server, "api/property/getv2", Api(server, "api/property/getsummariesv2").Select(s => s["PropUUID"]))[0]?["Contacts"];
-            Until(() => Contacts()?.Any(c => ((string)c["PhotoUrl"])?.StartsWith(server.Options.BlobUrl) == true) == true);
+            Phone.Until(() => Contacts()?.Any(c => ((string)c["PhotoUrl"])?.StartsWith(server.Options.BlobUrl) == true) == true);
 
             using var b = SignedIn(server);
             Assert.Contains("Attic Den", Do(b, "tap 221B Baker Street", "wait Rooms & Spaces", "show"));
@@ -114,9 +100,9 @@ namespace LorreLio.Tests
             Assert.Contains("[toast] You are currently offline.", Do(a, "menu SYNCHRONISE NOW", "back"));
             Assert.Single(Api(server, "api/property/getsummariesv2"));
             Do(a, "network on", "menu SYNCHRONISE NOW", "back");
-            Until(() => Api(server, "api/property/getarchivedsummariesv2").Count() == 1);
+            Phone.Until(() => Api(server, "api/property/getarchivedsummariesv2").Count() == 1);
             b.Do("pull");
-            Until(() => !b.Show().Contains("Baker Street"));
+            Phone.Until(() => !b.Show().Contains("Baker Street"));
         }
 
         [Fact]
@@ -161,10 +147,10 @@ namespace LorreLio.Tests
             using var phone = SignedIn(server);
             // Nothing typed: the app's error, and nothing is sent.
             phone.Do("menu Help");
-            Assert.Contains("[toast] There was an error", Await(phone, "tap Submit", "[toast]"));
-            Assert.Contains("[toast] Thank you, your message has been received.", Do(phone, "type txtMessage Sync is slow", "tap checkbox") + Await(phone, "tap Submit", "[toast]"));
+            Assert.Contains("[toast] There was an error", phone.Await("tap Submit", "[toast]"));
+            Assert.Contains("[toast] Thank you, your message has been received.", Do(phone, "type txtMessage Sync is slow", "tap checkbox") + phone.Await("tap Submit", "[toast]"));
             Do(phone, "type txtMessage No copy this time", "tap checkbox");
-            Await(phone, "tap Submit", "[toast]");
+            phone.Await("tap Submit", "[toast]");
             var sent = server.Outbox();
             Assert.Equal(new[] { "Sync is slow...........|Sync is slow", "No copy this time......|No copy this time" }, sent.Select(m => $"{m["Subject"]}|{m["Body"]}"));
             Assert.StartsWith("SQLite format 3", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes((string)sent[0]["Attachment"]), 0, 15));
