@@ -1,3 +1,4 @@
+using LorreLio.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +11,11 @@ namespace LorreLio
 		{
 			// Builds the XAML children; bindings resolve against the inherited BindingContext.
 			InitializeComponent ();
+		}
+
+		private void OnSearchTextChanged(object sender, TextChangedEventArgs e)
+		{
+			MessagingCenter.Send(this, Messages.DoSearch, e.NewTextValue);
 		}
 	}
 }

@@ -60,6 +60,9 @@ namespace LorreLio.Tests
             Assert.Contains("1 High Street", phone.SignIn(Ann));
             phone.Do("type Search PARK");
             Assert.DoesNotContain("High Street", phone.Show());
+            phone.Do("type Search ");
+            Assert.Contains("High Street", phone.Show());
+            phone.Do("type Search PARK");
             phone.Do("tap 7 Park Road");
             phone.Do("wait Rooms & Spaces");
             phone.Do("back");
@@ -171,6 +174,13 @@ namespace LorreLio.Tests
             var restricted = phone.Do("wait Reports") + phone.Show();
             Assert.DoesNotContain("Rooms & Spaces", restricted);
             Assert.DoesNotContain("Contacts", restricted);
+            phone.Do("back");
+            Add(phone, "Church", "14 Church Lane");
+            phone.Do("tap 221B Baker Street");
+            phone.Do("wait Reports");
+            phone.Do("back");
+            Assert.DoesNotContain("[timeout]", phone.Do("tap 14 Church Lane") + phone.Do("wait Rooms & Spaces"));
+            Assert.DoesNotContain("[crashes]", phone.Errors.ToString());
         }
 
         [Fact]

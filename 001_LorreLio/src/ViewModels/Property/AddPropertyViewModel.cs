@@ -455,7 +455,7 @@ namespace LorreLio.ViewModels.Property
                         {
                             landlord.Name = App.User.LastName;
                             landlord.EmailAddress = App.User.Email;
-                            landlord.PhoneNumber = App.User.MobileNumber;
+                            landlord.PhoneNumber = App.User.MobileNumber ?? "";
                         }
                         ContRepo.InsertOrReplace(landlord, true);
                     }
@@ -511,6 +511,7 @@ namespace LorreLio.ViewModels.Property
                     landlord.PropertyUUID = newProperty.UUID;
 
                     newProperty.Contacts = new List<PropertyContact>();
+                    newProperty.Reports = new List<PropertyReport>();
 
                     if (App.User.IsAgent)
                     {
@@ -532,7 +533,7 @@ namespace LorreLio.ViewModels.Property
                     {
                         landlord.Name = App.User.LastName;
                         landlord.EmailAddress = App.User.Email;
-                        landlord.PhoneNumber = App.User.MobileNumber;
+                        landlord.PhoneNumber = App.User.MobileNumber ?? "";
                         landlord.PhotoUrl = App.User.PhotoUrl;
                     }
 
