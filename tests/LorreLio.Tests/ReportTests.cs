@@ -74,7 +74,7 @@ namespace LorreLio.Tests
                 Assert.Matches(@"Summary Comments\s+-\s+Box Room", Do(phone, "tap ADD", "type RoomTitleEntry Box Room", "pick Type of Room Study", "tap DONE", "wait Check In Report", "show"));
                 Assert.Matches(@"- Walls[\s\S]+Bed\s+-\s+Shaver Socket", Do(phone, "tap Bedroom", "tap ADD", "type Search Wal", "show", "type Search Shaver Socket", "tap GOOD", "tap CLEAN", "tap DONE", "show"));
                 Assert.Matches(@"mppImage.jpg\)[\s\S]+'Notes'\] slightly scuffed by door", Do(phone, "tap Walls", "tap BAD", "tap DIRTY", "type NotesEntry sc. by door", "tap plus.png", Camera(), "show"));
-                Do(phone, "tap DONE", "tap DONE", "tap Summary Comments", "type SUMMARY COMMENT All in order", "tap Done", "tap FINISH", "tap ADD");
+                Do(phone, "tap DONE", "tap DONE", "tap Box Room", "tap Walls", "tap GOOD", "tap DONE", "tap DONE", "tap Summary Comments", "type SUMMARY COMMENT All in order", "tap Done", "tap FINISH", "tap ADD");
                 Do(phone, "pick Contact Type Landlord", "type txtBeds Lucy", "type Email Address lucy@example.com", "type Phone Number 07700900124", "tap SAVE");
                 Assert.Matches(@"Acceptance[\s\S]+SignContact 'Name'\] Lucy \{Tom\|Lucy\}", phone.Show());
                 Assert.Contains("[alert] Please choose a contact and sign", Do(phone, "tap FINISH", "Yes"));
@@ -82,7 +82,7 @@ namespace LorreLio.Tests
                 Assert.Null(Report(server, token, "CheckIn"));
                 Assert.Contains("Check In Report", Do(phone, "tap Reports", "show", "network on", "menu SYNCHRONISE NOW", "back"));
                 var report = Report(server, token, "CheckIn");
-                Assert.Equal("//All in order/0 | BAD/DIRTY/slightly scuffed by door/1 | GOOD/CLEAN//0", Notes(report));
+                Assert.Equal("//All in order/0 | BAD/DIRTY/slightly scuffed by door/1 | GOOD///0 | GOOD/CLEAN//0", Notes(report));
                 Assert.True(report["Signature"].Type == JTokenType.String && report["Signatures"].Count() == 1);
             }
         }

@@ -126,6 +126,7 @@ namespace LorreLio.Tests
             {
                 Do(phone, "tap Contacts", "tap ann@example.com");
                 TakePhoto(phone);
+                Assert.Contains("[toast] Please enter a valid phone number", Do(phone, "tap SAVE"));
                 Assert.Contains("07700 900123", Do(phone, "type Phone Number 07700 900123", "tap SAVE", "show"));
                 url = (string)Sync(server, phone, p => ((string)p["Contacts"][0]["PhotoUrl"])?.Length > 0)["Contacts"][0]["PhotoUrl"];
             }

@@ -1135,10 +1135,11 @@ namespace LorreLio.ViewModels
 
             PhotosView = null;
             Notes = string.Empty;
-            // Expiry starts at the current UTC time. It is replaced only when a saved state for
-            // this item exists.
+            // Expiry starts at the current UTC time and the ratings start blank. They are replaced
+            // only when a saved state for this item in this room exists.
             ExpiryDate = DateTime.UtcNow;
             Supplier = string.Empty;
+            ThisInventory.Condition = ThisInventory.Cleanliness = null;
 
 
             // Items outside the Compliance group count as present unless their stored condition is
