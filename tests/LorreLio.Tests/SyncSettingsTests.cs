@@ -66,14 +66,17 @@ namespace LorreLio.Tests
             Appointment(server, "WearTear", Sunday.AddDays(12).AddHours(10));
             Appointment(server, "Inspection", Sunday.AddDays(12).AddHours(11));
             using var phone = SignedIn(server);
-            // The property is fetched first; a wear-and-tear appointment opens the chooser of the reference report.
-            var chooser = $"[actions] Select reference date: CheckIn ({checkIn:dd MMM yyyy HH:mm:ss}) | Cancel";
-            var said = Do(phone, "menu My Appointments", "pick Today Next 2 weeks") + phone.Await("tap START", "[actions]");
+            // The property is fetched first; the inspection, once complete, is published at once, though no property was opened.
+            var said = Do(phone, "menu My Appointments", "pick Today Next 2 weeks", "tap START#2", "wait Inspection Report", "show");
             Assert.Contains("Syncing property - please wait", said);
-            Assert.Contains(chooser, said);
-            Assert.Matches(@"== Inspection ==\s+\(BACK\)\s+1 High Street[\s\S]+Bedroom", Do(phone, "Cancel", "tap START#2", "wait Inspection Report", "show"));
-            // The same from the banner of the property's reports.
-            Do(phone, "tap BACK", "Discard", "Discard", "menu My Properties", "tap 1 High Street", "wait Create Reports", "tap Reports");
+            Assert.Matches(@"== Inspection ==\s+\(BACK\)\s+1 High Street[\s\S]+Bedroom", said);
+            Do(phone, "tap Bedroom", "tap Walls", "tap GOOD", "tap DONE", "tap DONE", "tap FINISH", "pick SignContact Tom", "draw 10,10 50,40", "tap FINISH", "Yes");
+            Phone.Until(() => Api(server, "api/property/getv2", Api(server, "api/property/getsummariesv2").Select(s => s["PropUUID"]))[0]["Reports"].Any(r => (string)r["ReportType"] == "Inspection"));
+            // A wear-and-tear appointment opens the chooser of the reference report (all but the latest, the inspection); the same
+            // from the banner of the property's reports.
+            var chooser = $"[actions] Select reference date: CheckOut ({checkIn.AddDays(20):dd MMM yyyy HH:mm:ss}) | CheckIn ({checkIn:dd MMM yyyy HH:mm:ss}) | Cancel";
+            Assert.Contains(chooser, phone.Await("tap START", "[actions]"));
+            Do(phone, "Cancel", "menu My Properties", "tap 1 High Street", "wait Create Reports", "tap Reports");
             Assert.Contains(chooser, phone.Do("tap START"));
         }
 

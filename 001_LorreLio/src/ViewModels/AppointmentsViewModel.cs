@@ -148,6 +148,9 @@ namespace LorreLio.ViewModels
                 App.Dialogs.HideLoading();
             }
             var reportVM = ViewModelLocator.CreateReportViewModel;
+            // The reports list publishes every finished report and runs the wear-and-tear flow, so it
+            // must exist to hear the hand-off.
+            var reportsVM = ViewModelLocator.ReportsViewModel;
             // Sent even when prop is still null after the wait.
             MessagingCenter.Send(this, Messages.PropertyUpdated, prop);
             switch (view.AppointmentType)
@@ -162,8 +165,6 @@ namespace LorreLio.ViewModels
                     MessagingCenter.Send(this, Messages.SubNavTabClickedCheckout, true);
                     break;
                 case "WearTear":
-                    // The reports list runs the wear-and-tear flow, so it must exist to hear the hand-off.
-                    var reportsVM = ViewModelLocator.ReportsViewModel;
                     MessagingCenter.Send(this, Messages.SubNavTabClickedWearAndTear, true);
                     break;
                 // Unknown appointment types send no tab message.

@@ -266,9 +266,9 @@ namespace LorreLio.ViewModels.Property.Reports
                     BackgroundColor =  System.Drawing.Color.FromArgb(0xFF, 0xc0, 00)
                 });
                 // Sync is per property, not per report. Publishing pushes everything pending for
-                // ThisProperty, which must have a UUID. The success toast follows any completed
+                // the report's own property. The success toast follows any completed
                 // call; response is not checked.
-                var response = await Sync.SyncToAPI(ThisProperty.UUID.Value);
+                var response = await Sync.SyncToAPI(arg.PropertyUUID.Value);
                 App.Dialogs.Toast(new ToastConfig("Report Published Successfully"){
                     MessageTextColor = System.Drawing.Color.White,
                     Duration = TimeSpan.FromSeconds(5),
@@ -286,7 +286,7 @@ namespace LorreLio.ViewModels.Property.Reports
                     Duration = TimeSpan.FromSeconds(30),
                     BackgroundColor =  System.Drawing.Color.FromArgb(0xFF, 0xc0, 00)
                 });
-                var response = await Sync.SyncToAPI(ThisProperty.UUID.Value);
+                var response = await Sync.SyncToAPI(arg.PropertyUUID.Value);
                 App.Dialogs.Toast(new ToastConfig("Report Published Successfully"){
                     MessageTextColor = System.Drawing.Color.White,
                     Duration = TimeSpan.FromSeconds(5),
