@@ -124,7 +124,7 @@ namespace LorreLio.Tests
         [Fact]
         public void J10_ArchiveAProperty()
         {
-            using var server = new Backend();
+            using var server = new Backend(o => o.FreeTierMaxProperties = 1);
             using var phone = Start(server);
             Add(phone);
             Sync(phone);
@@ -135,8 +135,10 @@ namespace LorreLio.Tests
             Assert.Contains("Are you sure you want to archive this property?", phone.Do("tap ARCHIVE"));
             phone.Do("OK");
             Assert.DoesNotContain("Baker", phone.Show());
-            Sync(phone);
-            Phone.Until(() => Summaries(server, "archived").Count == 1);
+            // The archive makes room for another property: the sync that uploads it also archives, and goes through at once.
+            Add(phone, "Church", "14 Church Lane");
+            Assert.DoesNotContain("Property limit", Sync(phone));
+            Phone.Until(() => Summaries(server, "archived").Count == 1 && Summaries(server).Count == 1);
         }
 
         [Fact]
