@@ -153,10 +153,10 @@ namespace LorreLio.Droid
 
     private void HandleAndroidException( object sender, RaiseThrowableEventArgs e ) {
       var message = e.Exception.StackTrace;
-      // Marking the exception handled stops the process from terminating; the exception is only
-      // written to the console.
+      // Marking the exception handled stops the process from terminating; the exception is
+      // reported with its stack trace.
       e.Handled = true;
-      System.Console.Write("YOU'VE JUST BEEN HANDLED!");
+      Crashes.TrackError(e.Exception);
     } 
 
     public override void OnBackPressed() {

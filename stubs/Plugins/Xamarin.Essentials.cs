@@ -1,5 +1,8 @@
 // Stand-in for Xamarin.Essentials (served, but its netstandard build throws off-device): Preferences kept as JSON in
-// preferences.json in the app's Personal folder, and Platform.Init.
+// preferences.json in the app's Personal folder, SecureStorage (the device's keystore; here a file of its own,
+// securestorage.json) and Platform.Init.
+using System;
+using System.Threading.Tasks;
 using Stubs;
 
 namespace Xamarin.Essentials
@@ -16,6 +19,19 @@ namespace Xamarin.Essentials
         public static bool ContainsKey(string key) => AppFolder.TryGet(File, key, out string _);
 
         public static void Remove(string key) => AppFolder.Set(File, key, null);
+    }
+
+    public static class SecureStorage
+    {
+        const string File = "securestorage.json";
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(AppFolder.TryGet(File, key, out string value) ? value : null);
+
+        public static Task SetAsync(string key, string value)
+        {
+            AppFolder.Set(File, key, value ?? throw new ArgumentNullException(nameof(value)));
+            return Task.CompletedTask;
+        }
     }
 
     public static class Platform

@@ -24,6 +24,7 @@ namespace LorreLio.Tests
                 Assert.Contains("(Sign In, disabled)", phone.Show());
                 Assert.Matches("== Dashboard ==[^=]*1 High Street", phone.SignIn("ann@example.com"));
             }
+            Assert.DoesNotContain("Secret123", File.ReadAllText(Path.Combine(data, "settings.json")));
             AddProperty(server, "7 Park Road, Manchester M14 5RB");
             using var again = new Phone(server, data);
             again.Do("wait 7 Park Road");

@@ -58,6 +58,7 @@ namespace LorreLio.Tests
                 Api(server, "api/property/addv2", new[] { new { PropUUID = Guid.NewGuid(), Address = address, Beds = 2, Bathrooms = 1, PropertyType = "Flat" } });
             using var phone = new Phone(server);
             Assert.Contains("1 High Street", phone.SignIn(Ann));
+            phone.Do("menu My Properties");
             phone.Do("type Search PARK");
             Assert.DoesNotContain("High Street", phone.Show());
             phone.Do("type Search ");
@@ -71,6 +72,10 @@ namespace LorreLio.Tests
             Assert.Contains("Connect to a network to see more properties", offline);
             Assert.Contains("7 Park Road", offline);
             Assert.DoesNotContain("High Street", offline);
+            // My Properties, picked again from deeper in, goes back to the list.
+            phone.Do("tap 7 Park Road");
+            phone.Do("wait Rooms & Spaces");
+            Assert.Contains("== Dashboard ==", phone.Do("menu My Properties") + phone.Show());
         }
 
         [Fact]
@@ -97,11 +102,22 @@ namespace LorreLio.Tests
             Assert.Contains("221B Baker Street", phone.Do("tap Clone") + phone.Show());
             phone.Do("type txtPostCode Annexe, 221B Baker Street");
             Assert.Contains("[toast] Property Added", phone.Do("tap DONE"));
+            // The rooms the clone copied stay the first property's own: archiving one there leaves the clone's.
+            foreach (var a in new[] { "tap London NW1", "wait Rooms & Spaces", "tap Store Room", "tap ARCHIVE", "OK", "back" })
+                phone.Do(a);
             Sync(phone);
-            Phone.Until(() => Summaries(server).Count == 2);
+            Phone.Until(() => Summaries(server).Count == 2 && Summaries(server).Any(s => Graph(server, s)["Rooms"].Any(r => (bool)r["Archived"])));
             var ids = Summaries(server).Select(s => Graph(server, s)["Rooms"].SelectMany(r => r["Inventory"].Select(i => (string)i["UUID"]).Append((string)r["UUID"])).ToList()).ToList();
             Assert.Equal(ids[0].Count, ids[1].Count);
             Assert.Empty(ids[0].Intersect(ids[1]));
+            Assert.Equal(new[] { "221B Baker Street" }, Summaries(server).Where(s => Graph(server, s)["Rooms"].Any(r => (bool)r["Archived"])).Select(s => ((string)s["Address"]).Split(',')[0]));
+            // Offline, a property not held on the phone is not cloned.
+            Api(server, "api/property/addv2", new[] { new { PropUUID = Guid.NewGuid(), Address = "9 Mill Lane, Leeds", Beds = 2, Bathrooms = 1, PropertyType = "Flat" } });
+            phone.Do("pull");
+            phone.Do("wait Mill Lane");
+            phone.Do("network off");
+            Assert.Contains("== Dashboard ==", phone.Do("tap Clone#3") + phone.Show());
+            Assert.DoesNotContain("NullReferenceException", phone.Errors.ToString());
         }
 
         [Fact]
@@ -119,6 +135,12 @@ namespace LorreLio.Tests
             Phone.Until(() => Summaries(server).Any(s => (int)s["Beds"] == 4));
             var landlords = Summaries(server).Select(s => (string)Graph(server, s)["Contacts"].Single(c => (int)c["ContactType"] == 1)["Name"]);
             Assert.Equal(new[] { "Lara Land", "Rob Stone" }, landlords.OrderBy(n => n));
+            // A property with no landlord shows none, not the one edited before.
+            Add(phone, "Victoria", "22 Victoria Road");
+            phone.Do("tap Edit#1");
+            phone.Do("wait Lara Land");
+            phone.Do("tap CANCEL");
+            Assert.Matches(@"22 Victoria Road[^=]+txtLanlordName 'Name'\] \n", phone.Do("tap Edit#3") + phone.Show());
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace LorreLio.Tests
         /// <summary>Ann's property as another device published it (addv2): from check-in to check-out the walls went Good to
         /// Bad (a photo at check-in), the door Good to Ok; the ceiling and the keys (compared by notes) stayed; the utility
         /// room's meter moved. A landlord and two tenants. An appointment today makes sign-in download it.</summary>
-        static (Backend, Phone, string Token, Guid CheckIn) Start()
+        static (Backend, Phone, string Token, Guid CheckIn) Start(bool draft = false)
         {
             var server = new Backend();
             server.Register("ann@example.com");
@@ -28,7 +28,7 @@ namespace LorreLio.Tests
             Guid checkIn = Guid.NewGuid();
             object Report(Guid id, string type, string date, params string[] states) => new
             {
-                UUID = id, ReportName = type, ReportType = type, Date = date,
+                UUID = id, ReportName = type, ReportType = type, Date = date, Archived = type == "Inspection",
                 Inventory = lines.Select((x, i) => new
                 {
                     UUID = Guid.NewGuid(), InventoryId = items[x.Item2], RoomId = rooms[x.Item1], Condition = states[i], Cleanliness = "Clean", Notes = states[i], ExpiryDate = date,
@@ -40,7 +40,8 @@ namespace LorreLio.Tests
                 PropUUID = Guid.NewGuid(), Address = "12 Elm Road, Leeds, LS1 4AB",
                 Contacts = new[] { ("Lara", 1), ("Tom", 2), ("Tina", 2) }.Select(c => new { UUID = Guid.NewGuid(), Name = c.Item1, EmailAddress = c.Item1 + "@example.com", ContactType = c.Item2 }),
                 Rooms = rooms.Select(r => new { UUID = r.Value, Title = r.Key, Type = r.Key }),
-                Reports = new[] { Report(checkIn, "CheckIn", "2024-01-05T10:00:00", "Good", "Good", "Good", "2", "1000"), Report(Guid.NewGuid(), "CheckOut", "2024-06-05T10:00:00", "Bad", "Ok", "Good", "2", "1200") },
+                Reports = new[] { Report(checkIn, "CheckIn", "2024-01-05T10:00:00", "Good", "Good", "Good", "2", "1000"), Report(Guid.NewGuid(), "CheckOut", "2024-06-05T10:00:00", "Bad", "Ok", "Good", "2", "1200") }
+                    .Concat(draft ? new[] { Report(Guid.NewGuid(), "Inspection", "2024-03-05T10:00:00", "Good", "Ok", "Good", "2", "1100") } : new object[0]),
             };
             server.Call(HttpMethod.Post, "api/property/addv2", new[] { property }, token);
             server.Call(HttpMethod.Post, "admin/appointments", new { UserEmail = "ann@example.com", property.PropUUID, From = DateTime.Now.AddHours(2).ToString("s"), To = DateTime.Now.AddHours(3).ToString("s") });
@@ -74,6 +75,14 @@ namespace LorreLio.Tests
                     .Select(w => $"{w["ChangeFrom"]}>{w["ChangeTo"]} {w["Charge"]} {w["AdditionalCharge"]} {w["AdditionalComments"]}").OrderBy(x => x, StringComparer.Ordinal));
                 Assert.Single(report["Signatures"]);
             }
+        }
+
+        [Fact]
+        public void WearAndTearReportFromADraft()
+        {
+            var (server, phone, _, _) = Start(draft: true);
+            using (server) using (phone)
+                Assert.Contains("Inspection (05 Mar 2024) - CheckOut (05 Jun 2024)", Do(phone, "tap Create Reports", "Wear & Tear", "Inspection (05 Mar 2024 10:00:00)", "show"));
         }
 
         [Fact]

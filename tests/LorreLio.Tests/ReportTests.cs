@@ -15,8 +15,8 @@ namespace LorreLio.Tests
 
         /// <summary>Bea's flat on the server: a bedroom (walls, bed) and the summary-comments room, the tenant Tom unless
         /// !contact, with checkedIn a check-in where the walls were Bad, "Scuffed", with a photo; shortcut "sc" is on.
-        /// The phone signs in and opens the flat.</summary>
-        static (Backend, Phone, string) Start(bool contact = true, bool checkedIn = false)
+        /// With lostSummary the summary room links an item the account's inventory lacks. The phone signs in and opens the flat.</summary>
+        static (Backend, Phone, string) Start(bool contact = true, bool checkedIn = false, bool lostSummary = false)
         {
             var server = new Backend();
             server.Register("bea@example.com");
@@ -24,6 +24,7 @@ namespace LorreLio.Tests
             server.Call(HttpMethod.Put, "api/user/updatesettings", new { UseShortCuts = true }, token);
             server.Call(HttpMethod.Post, "api/settings/SyncShortcuts", new[] { new { Tag = "sc", Text = "slightly scuffed" } }, token);
             var items = server.Call(HttpMethod.Get, "api/user/getv2", null, token)["Inventory"].ToDictionary(i => (string)i["Name"], i => i["UUID"]);
+            if (lostSummary) items["Summary Comment"] = Guid.NewGuid();
             var photo = new CloudBlobContainer(new Uri((string)server.Call(HttpMethod.Get, "api/user/GetUploadSAS", null, token))).GetBlockBlobReference("walls.png");
             photo.UploadFromByteArrayAsync(new byte[7], 0, 7).Wait();
             Guid bedroom = Guid.NewGuid();
@@ -105,15 +106,15 @@ namespace LorreLio.Tests
         [Fact]
         public void InspectionReport()
         {
-            var (server, phone, token) = Start(checkedIn: true);
+            var (server, phone, token) = Start(checkedIn: true, lostSummary: true);
             using (server) using (phone)
             {
                 var item = Do(phone, "tap Create Reports", "Inspection", "show", "tap Bedroom", "tap Walls", "show");
                 Assert.Matches(@"== Inspection ==[\s\S]+\(Create\)[\s\S]+Inspect Walls[\s\S]+1 previous inspections\s+Check In \(5 Jan 2024\)[\s\S]+Scuffed\s+\[photo\] 7 bytes", item);
-                Do(phone, "tap GOOD", "tap OK#2", "tap plus.png", Camera(), "tap DONE", "tap DONE");
+                Do(phone, "tap GOOD", "tap OK#2", "tap plus.png", Camera(), "tap DONE", "tap DONE", "tap Summary Comments", "type SUMMARY COMMENT Fine", "tap Done");
                 Assert.Matches(@"Acceptance[\s\S]+SignContact 'Name'\]  \{Tom\}\s+\[signature \] blank", Do(phone, "tap FINISH", "show"));
                 Assert.Contains("[toast] Report Published Successfully", Finish(phone));
-                Assert.Equal("GOOD/OK//1", Notes(Report(server, token, "Inspection")));
+                Assert.Equal("//Fine/0 | GOOD/OK//1", Notes(Report(server, token, "Inspection")));
             }
         }
 
@@ -135,6 +136,20 @@ namespace LorreLio.Tests
                 Assert.Matches(@"Inspect Walls[\s\S]+'Notes'\] \s+1 previous inspections\s+Check In", Do(phone, "Continue with new inspection", "tap Bedroom", "tap Walls", "show"));
                 Do(phone, "tap DONE", "tap DONE", "tap BACK", "Discard", "Discard");
                 Assert.DoesNotMatch("Check Out Report|Inspection Report", Do(phone, "tap Reports", "show"));
+            }
+        }
+
+        [Fact]
+        public void PublishingWithTheServerDownSaysSo()
+        {
+            var (server, phone, _) = Start(checkedIn: true);
+            using (phone)
+            {
+                Do(phone, "tap Create Reports", "Inspection", "tap Bedroom", "tap Walls", "tap GOOD", "tap DONE", "tap DONE", "tap FINISH");
+                server.Dispose();
+                var said = Do(phone, "pick SignContact Tom", "draw 10,10 50,40 90,10", "tap FINISH", "Yes");
+                for (int i = 0; i < 60 && !said.Contains("Can't Sync") && !said.Contains("Published"); i++) { System.Threading.Thread.Sleep(500); said += phone.Do(""); }
+                Assert.Contains("[toast] Can't Sync - Offline", said);
             }
         }
     }

@@ -63,7 +63,10 @@ namespace LorreLio.Tests
         {
             using var server = new Backend();
             using var phone = Open(server);
-            Assert.Contains("[picker  'Type of Room'] Basic Room {Summary Comments|Basic Room|Keys|", Do(phone, "tap ADD", "show"));
+            Do(phone, "tap Bedroom 1", "type Search or add item Rad", "tap CANCEL"); // a search in another room hides nothing here
+            var added = Do(phone, "tap ADD", "show");
+            Assert.Contains("[picker  'Type of Room'] Basic Room {Summary Comments|Basic Room|Keys|", added);
+            Assert.Contains("Coat Stand", added);
             Assert.DoesNotContain("(MenuIcon2)", Do(phone, "type Room Name Loft", "pick Type of Room Study", "type Search or add item radi", "show"));
             var screen = Do(phone, "type Search or add item Rocking chair", "show");
             Assert.Contains("(MenuIcon2)", screen);
@@ -89,6 +92,10 @@ namespace LorreLio.Tests
             Assert.Equal("Bedroom", (string)room["Type"]);
             Assert.Equal(new[] { "Radiator" }, Items(server, room, true));
             Assert.Equal(InventoryFilters.GetFilter("Bedroom").Where(n => n != "Radiator").OrderBy(n => n), Items(server, room, false));
+            // A new furnished house links the catalogue's Duvet and an own one of that name: its bedroom lists both.
+            Do(phone, "tap ADD", "type Room Name Den", "pick Type of Room Study", "type Search or add item Duvet", "tap MenuIcon2", "tap DONE", "back");
+            Do(phone, "tap ADD", "type txtPostCode 2 Low St, Leeds", "type txtBeds 2", "type txtBaths 1", "pick Furnished / Unfirnished Furnished", "tap DONE", "wait Low St", "tap 2 Low St,", "wait Rooms & Spaces");
+            Assert.Equal(2, Do(phone, "tap Bedroom 1", "show").Split('\n').Count(l => l.Trim() == "Duvet"));
         }
 
         [Fact]
@@ -128,6 +135,9 @@ namespace LorreLio.Tests
                 TakePhoto(phone);
                 Assert.Contains("[toast] Please enter a valid phone number", Do(phone, "tap SAVE"));
                 Assert.Contains("07700 900123", Do(phone, "type Phone Number 07700 900123", "tap SAVE", "show"));
+                Do(phone, "tap ann@example.com", "pick Contact Type Additional Agent", "type Address 2 Mill Rd", "tap SAVE");
+                Assert.Contains("'Address'] 2 Mill Rd", Do(phone, "tap ann@example.com", "show"));
+                phone.Do("tap SAVE");
                 url = (string)Sync(server, phone, p => ((string)p["Contacts"][0]["PhotoUrl"])?.Length > 0)["Contacts"][0]["PhotoUrl"];
             }
             using var other = Open(server, first: false); // another phone: the contact comes from the server, its photo as a URL

@@ -1,4 +1,6 @@
+using System.Globalization;
 using LorreLio.Helpers;
+using LorreLio.Models;
 using Xunit;
 
 namespace LorreLio.Tests
@@ -44,6 +46,25 @@ namespace LorreLio.Tests
             Assert.False(ValidationHelper.ValidPassword("secret123"));
             Assert.False(ValidationHelper.ValidPassword("SecretABC"));
             Assert.False(ValidationHelper.ValidPassword("Sec12"));
+        }
+
+        [Fact]
+        public void PricesFallBackToTheirDefaultsAndReadADecimalPointInAnyCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var prices = new ConstantParameters { ServerSettings = new AppSettings { GlobalSettings = new[] { new Globalsetting { Key = "VolumeMultiplier", Value = "0.10" } } } };
+                Assert.Equal((15.0, 0.1), (prices.FlatFee.Value, prices.VolumeMultiplier.Value));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void APointIsNoDistanceFromItself()
+        {
+            Assert.Equal(0, new LorreLio.Service.MapService(null).Distance(0.08, 1, 0.08, 1));
         }
 
         [Fact]

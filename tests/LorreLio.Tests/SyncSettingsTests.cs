@@ -115,7 +115,7 @@ namespace LorreLio.Tests
             Seed(server);
             using var phone = SignedIn(server);
             Assert.Matches(@"ShortcutsListView\]\s+-\s+gc\s+=\s+good condition\s+Remove\s+menu", Do(phone, "menu Settings", "tap UseShortCuts",
-                "type codeEntry gc", "type shortcut definition good condition", "tap Add", "type codeEntry nd", "type shortcut definition no damage", "tap Add", "tap Remove#1", "show"));
+                "type codeEntry gc", "type shortcut definition good condition", "tap Add", "type codeEntry nd", "type shortcut definition no damage", "tap Add", "tap Remove#2", "show"));
             Assert.Equal("gc=good condition", string.Join(",", Api(server, "api/settings/GetShortcuts")["Shortcuts"].Select(s => $"{s["Tag"]}={s["Text"]}")));
             Assert.Contains("[switch UseShortCuts] on", Do(phone, "tap ic_arrow_back_white_tiny.png", "show"));
             Assert.True((bool)Api(server, "api/user/getsummaryv2")["ShortcutsEnabled"]);
@@ -125,6 +125,10 @@ namespace LorreLio.Tests
             Assert.Contains("'Notes'] walls good condition \n", Do(phone, "type NotesEntry walls gc  ", "show"));
             Assert.Contains("'Notes'] good condition \n", Do(phone, "type NotesEntry gc. ", "show"));
             Assert.Contains("'Notes'] nd  \n", Do(phone, "type NotesEntry nd  ", "show"));
+            // One added offline still expands after a sync has fetched the server's.
+            Do(phone, "menu Settings", "tap Create your own shortcuts", "network off", "type codeEntry ms", "type shortcut definition mostly sound", "tap Add", "network on", "menu SYNCHRONISE NOW", "back");
+            Do(phone, notes);
+            Assert.Contains("'Notes'] mostly sound \n", Do(phone, "type NotesEntry ms. ", "show"));
             // Switched off, codes stay as typed.
             Do(phone, "menu Settings", "tap UseShortCuts");
             Do(phone, notes);

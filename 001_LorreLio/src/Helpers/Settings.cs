@@ -1,6 +1,8 @@
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
+using Newtonsoft.Json;
 using System.Collections.Generic;
+using Xamarin.Essentials;
 
 namespace LorreLio.Helpers
 {
@@ -94,11 +96,11 @@ namespace LorreLio.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault(PasswordKey, PasswordDefault);
+                return SecureStorage.GetAsync(PasswordKey).Result ?? PasswordDefault;
             }
             set
             {
-                AppSettings.AddOrUpdateValue(PasswordKey, value);
+                SecureStorage.SetAsync(PasswordKey, value ?? PasswordDefault).Wait();
             }
         }
 
@@ -142,11 +144,11 @@ namespace LorreLio.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault(PendingTripAlertIdsKey, PendingTripAlertIdsDefault);
+                return JsonConvert.DeserializeObject<List<Models.PushNotification>>(AppSettings.GetValueOrDefault(PendingTripAlertIdsKey, string.Empty)) ?? PendingTripAlertIdsDefault;
             }
             set
             {
-                AppSettings.AddOrUpdateValue(PendingTripAlertIdsKey, value);
+                AppSettings.AddOrUpdateValue(PendingTripAlertIdsKey, JsonConvert.SerializeObject(value));
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 
 namespace LorreLio.Models
@@ -18,11 +19,9 @@ namespace LorreLio.Models
                 // read parse the value again.
                 if (flatfee == null)
                 {
-                    // Falls back to the default when the settings or the key are missing. With
-                    // Single, though, a missing key or a key listed twice throws instead. The
-                    // value is parsed in the current culture, so a comma-decimal culture reads
-                    // "15.00" differently.
-                    flatfee = double.Parse(ServerSettings?.GlobalSettings?.Single(s => s.Key == "FlatFee")?.Value ?? "15.00");
+                    // Falls back to the default when the settings or the key are missing; a key
+                    // listed twice throws. The value is parsed with a dot as the decimal point.
+                    flatfee = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "FlatFee")?.Value ?? "15.00", CultureInfo.InvariantCulture);
                 }
                 return flatfee;
             }
@@ -39,7 +38,7 @@ namespace LorreLio.Models
             {
                 if (volumeMultiplier == null)
                 {
-                    volumeMultiplier = double.Parse(ServerSettings?.GlobalSettings?.Single(s => s.Key == "VolumeMultiplier")?.Value ?? "0.05");
+                    volumeMultiplier = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "VolumeMultiplier")?.Value ?? "0.05", CultureInfo.InvariantCulture);
                 }
                 return volumeMultiplier;
             }
@@ -57,7 +56,7 @@ namespace LorreLio.Models
             {
                 if (timeMultiplier == null)
                 {
-                    timeMultiplier = double.Parse(ServerSettings?.GlobalSettings?.Single(s => s.Key == "TimeMultiplier")?.Value ?? "0.0");
+                    timeMultiplier = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "TimeMultiplier")?.Value ?? "0.0", CultureInfo.InvariantCulture);
                 }
                 return timeMultiplier;
             }
@@ -74,7 +73,7 @@ namespace LorreLio.Models
             {
                 if (milesMultiplier == null)
                 {
-                    milesMultiplier = double.Parse(ServerSettings?.GlobalSettings?.Single(s => s.Key == "MilesMultiplier")?.Value ?? "0.00");
+                    milesMultiplier = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "MilesMultiplier")?.Value ?? "0.00", CultureInfo.InvariantCulture);
                 }
                 return milesMultiplier;
             }
@@ -92,7 +91,7 @@ namespace LorreLio.Models
                 {
                     // SingleOrDefault lets a missing key fall back to the default, but a key
                     // listed twice still throws.
-                    assistanceCost = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "AssistanceCost")?.Value ?? "20.00");
+                    assistanceCost = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "AssistanceCost")?.Value ?? "20.00", CultureInfo.InvariantCulture);
                 }
                 return assistanceCost;
             }
@@ -108,7 +107,7 @@ namespace LorreLio.Models
             {
                 if (tripCommission == null)
                 {
-                    tripCommission = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "TripCommission")?.Value ?? "0.25");
+                    tripCommission = double.Parse(ServerSettings?.GlobalSettings?.SingleOrDefault(s => s.Key == "TripCommission")?.Value ?? "0.25", CultureInfo.InvariantCulture);
                 }
                 return tripCommission;
             }

@@ -42,10 +42,9 @@ namespace LorreLio.Models
         }
 
         /// <summary>
-        /// Uses current-culture formatting, e.g. "51.5,-0.12"; the decimal separator follows device
-        /// settings.
+        /// Uses invariant formatting, e.g. "51.5,-0.12", whatever the device's culture.
         /// </summary>
-        public string LatLongString => $"{Latitude.ToString()},{Longitude.ToString()}";
+        public string LatLongString => $"{Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)},{Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)}";
 
         public LocationWithAddress( Location location, string address = "", bool getOtherPartOfAddress = false)
         {

@@ -46,6 +46,7 @@ namespace LorreLio.Models
             set
             {
                 SetObservableProperty(ref _editPropertyVisible, value);
+                OnPropertyChanged("EditPropertyNotVisible");
 
             }
         }

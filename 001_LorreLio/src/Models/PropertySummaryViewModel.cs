@@ -43,8 +43,7 @@ namespace LorreLio.Models
         public int? Id { get; set; }
 
         /// <summary>
-        /// A change to the sync state updates the colours and opacity worked out from it. SyncImage
-        /// and SyncFillColour also depend on it but are not raised here.
+        /// A change to the sync state updates the sync icon, colours and opacity worked out from it.
         /// </summary>
         private bool isSynced { get; set; }
         public bool IsSynced { 
@@ -56,6 +55,9 @@ namespace LorreLio.Models
                 isSynced = value;
                 OnPropertyChanged("AddressTextColor");
                 OnPropertyChanged("ImageOpacity");
+                OnPropertyChanged("SyncImage");
+                OnPropertyChanged("SyncFillColour");
+                OnPropertyChanged("LabelTextColor");
             }
         }
         public DateTime? NextAppointment { get; set; }

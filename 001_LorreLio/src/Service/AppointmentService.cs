@@ -38,9 +38,10 @@ namespace LorreLio.Service
                     var result = await Rest.GetClient<AppointmentsResult>("api/appointmentsapi/getappointments", "");
                     // The local table is wiped only after the download succeeds, so a failed fetch
                     // keeps the previous appointments.
+                    // A reply without the list (a refused token's, say) is a failed fetch too.
+                    if (result.Appointments == null)
+                        return null;
                     appointmentRepository.DeleteAll();
-                    // If Appointments is null this throws after the wipe, and the catch below
-                    // returns null with the table left empty.
                     foreach (var appointment in result.Appointments)
                     {
                         appointmentRepository.Insert(appointment);

@@ -51,9 +51,9 @@ namespace LorreLio.Service
         {
             double theta = lon1 - lon2;
             // Spherical law of cosines: the cosine of the central angle between the two points.
-            // Identical points give 1, so Acos returns 0.
+            // Identical points give 1, or just past it by rounding, so it is capped there and Acos returns 0.
             double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-            dist = Math.Acos(dist);
+            dist = Math.Acos(Math.Min(dist, 1));
             dist = rad2deg(dist);
             // Degrees of arc become miles: 60 nautical miles per degree, times 1.1515 statute
             // miles per nautical mile. One degree is about 69.09 miles.

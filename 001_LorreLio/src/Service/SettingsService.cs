@@ -85,10 +85,9 @@ namespace LorreLio.Service
             {
                 var shortcutsResult = await Rest.GetClient<ShortcutsResult>("api/settings/GetShortcuts");
 
-                // The server list is extended with local shortcuts only when App.Shortcuts is
-                // non-null and empty, so a populated local list is replaced by the server list on
-                // the next line.
-                if (App.Shortcuts != null && App.Shortcuts.Any() == false)
+                // The server list is extended with the local shortcuts, so a local one the server
+                // lacks stays in App.Shortcuts.
+                if (App.Shortcuts != null && App.Shortcuts.Any())
                     shortcutsResult.Shortcuts.AddRange(App.Shortcuts);
 
                 App.Shortcuts = shortcutsResult.Shortcuts;

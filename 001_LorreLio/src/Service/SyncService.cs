@@ -517,8 +517,9 @@ namespace LorreLio.Service
 
                         // First() throws when the chosen UUID has no match in PropertiesFromApi;
                         // the catch logs and toasts but counter does not advance, so the loop
-                        // retries the same id. Otherwise the loop ends when counter reaches the
-                        // property count, one step per successful pass.
+                        // retries the same id. A failed write lands there too, its id already off
+                        // the list. Otherwise the loop ends when counter reaches the property count,
+                        // one step per successful pass, or when no id is left.
                         await ProcessUpdateLocalProperty(PropertiesFromApi.Where(p => p.UUID == new Guid(nextToProcess)).First());
 
                         MessagingCenter.Send(this, Messages.PropertySynced, new Guid(nextToProcess));
@@ -627,13 +628,15 @@ namespace LorreLio.Service
                 UpdateProgress("Connected to server   (Stage 10 of 10)", 90);
 
                 // Taking the id off PropertiesSyncingLocally is the step that lets UpdateLocal
-                // choose a different property next. It runs only when every write above succeeded;
-                // on an exception the id stays in the list.
+                // choose a different property next. On an exception the catch takes it off too and
+                // passes the error on, so UpdateLocal neither announces nor counts the property.
                 App.PropertiesSyncingLocally.Remove(apiProp.UUID.Value);
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                App.PropertiesSyncingLocally.Remove(apiProp.UUID.Value);
+                throw;
             }
         }
 
@@ -691,9 +694,9 @@ namespace LorreLio.Service
                     {
                         foreach (var inv in report.Inventory.Where(c => c.ReportId == report.UUID))
                         {
-                            // Because && binds tighter than ||, this takes any CheckIn row, or any
-                            // Inspection row for this property, and keeps the last one found.
-                            inv.PreviousInventory = ReportInventory.Where(r => r.ReportType == "CheckIn" || r.ReportType == "Inspection" && r.PropertyUUID == ppty.UUID).LastOrDefault();
+                            // Takes the last CheckIn or Inspection row of this property for the same
+                            // item in the same room.
+                            inv.PreviousInventory = ReportInventory.Where(r => (r.ReportType == "CheckIn" || r.ReportType == "Inspection") && r.PropertyUUID == ppty.UUID && r.InventoryId == inv.InventoryId && r.RoomId == inv.RoomId).LastOrDefault();
                             inv.PhotoUrls = ReportInventoryPhotos.Where(c => c.ReportId == report.UUID && c.InventoryId == inv.InventoryId).ToList();
                         }
                     }

@@ -136,7 +136,7 @@ namespace LorreLio.Service
                     });
                     result = true;
                 }
-                else
+                else if (existingDevice.Token != token)
                 {
                     // A known device keeps its entry and only takes the new token, so repeated
                     // registration adds no duplicates.

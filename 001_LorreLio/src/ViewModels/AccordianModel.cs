@@ -60,6 +60,8 @@ namespace LorreLio.ViewModels
             // A second tap while a photo is in progress returns at once rather than opening the
             // camera again.
             if (!this.AcquireTapLock()) { return;  }
+            try
+            {
             var img = await Helpers.ImageHelper.GetPhoto(true, true, false);
 
             if (null != img?.bytes) {
@@ -87,11 +89,13 @@ namespace LorreLio.ViewModels
                     App.Dialogs.Alert("Error loading header image", "LorreLio", "OK");
                 }
             }
-
-            // Reached on every path after the lock was taken, including a cancelled photo and a
-            // failed save, so the next tap can run. An exception thrown by GetPhoto or
-            // RemoveFromDisk would skip this release.
+            }
+            finally
+            {
+            // Reached on every path after the lock was taken, including a cancelled photo, a
+            // failed save and an exception from GetPhoto or RemoveFromDisk, so the next tap can run.
             this.ReleaseTapLock();
+            }
         }
     }
 }

@@ -571,7 +571,7 @@ namespace LorreLio.ViewModels
             ThisInventory = summaryCommentInv;
             if (summaryCommentInv == null)
             {
-                summaryCommentInv = new PropertyInventory { Group = "Inventory" };
+                ThisInventory = summaryCommentInv = new PropertyInventory { Group = "Inventory" };
             }
 
             SaveSubHeaderButtonVisible = false;
@@ -1625,14 +1625,14 @@ namespace LorreLio.ViewModels
             BackFunction(true);
         }
         /// <summary>
-        /// Runs the save on a worker thread and returns the task. Callers that await it see the
+        /// Runs the save on the UI thread and returns the task. Callers that await it see the
         /// state list updated before they refresh the screen. It writes only to the in-memory
         /// ThisReportInventoryStates list; nothing reaches the report tables until SaveRoom or
         /// CreateReport runs.
         /// </summary>
         public Task SaveInventoryAsync(bool loadRoom = true)
         {
-            return Task.Run(async () =>
+            return Device.InvokeOnMainThreadAsync(async () =>
             {
                 ShowPreviousInspections = false;
                 Listener?.Dispose();

@@ -63,10 +63,8 @@ namespace LorreLio.ViewModels
                 OnPropertyChanged(nameof(Contacts));
                 Pad.Clear();
 
-                // Assumes the new contact is the last non-archived one; if any earlier contact is
-                // archived, this index is past the end of the Contacts name list (for example, 3
-                // contacts with 1 archived gives index 2 in a 2-item list).
-                SignatureContactIndex = ThisProperty.Contacts.Count - 1;
+                // The new contact is the last non-archived one.
+                SignatureContactIndex = Contacts.Count - 1;
                 OnPropertyChanged(nameof(SignatureContactIndex));
             });
 
@@ -76,20 +74,20 @@ namespace LorreLio.ViewModels
                 // MessagingCenter delivers only to the subscription matching both sender type and
                 // argument type, so a Property loads the rooms and a PropertyReport loads the
                 // draft.
-                await Task.Run(() => LoadPropertyForDraft(arg));
+                LoadPropertyForDraft(arg);
             });
             
             MessagingCenter.Subscribe<ReportsViewModel, Models.PropertyReport>(this, Messages.CheckOut, async (sender, arg) =>
             {
-                await Task.Run(() => LoadReportForDraft(arg));
+                LoadReportForDraft(arg);
             });
 
             MessagingCenter.Subscribe<CreateReportViewModel, Models.Property>(this, Messages.CheckOutFromDraft, async (sender, arg) =>
             {
-                await Task.Run(() => LoadPropertyForDraft(arg));
+                LoadPropertyForDraft(arg);
             });
 
-            // Unlike the other subscriptions this one runs synchronously on the sending thread, so
+            // Like the subscriptions above, this one runs synchronously on the sending thread, so
             // the repository reads in LoadReportForDraft block the sender until they finish.
             MessagingCenter.Subscribe<CreateReportViewModel, Models.PropertyReport>(this, Messages.CheckOutFromDraft, (sender, arg) =>
             {
@@ -98,10 +96,9 @@ namespace LorreLio.ViewModels
 
             MessagingCenter.Subscribe<CreateReportViewModel, Models.Property>(this, Messages.CheckOut, async (sender, arg) =>
             {
-                // The whole setup runs on a pool thread, so property changes are raised off the UI
-                // thread; the explicit OnPropertyChanged calls below are what refresh bindings
-                // once everything is set.
-                await Task.Run(async () =>
+                // The whole setup runs on the UI thread; the explicit OnPropertyChanged calls below
+                // are what refresh bindings once everything is set.
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     App.Dialogs.ShowLoading();
                     ThisProperty = arg;
@@ -137,6 +134,7 @@ namespace LorreLio.ViewModels
                     else
                     {
                         PageTitle = ThisProperty.Address;
+                        SubHeading = "";
                     }
 
                     Step1Visible = true;
@@ -283,6 +281,7 @@ namespace LorreLio.ViewModels
             else
             {
                 PageTitle = ThisProperty.Address;
+                SubHeading = "";
             }
 
             Step1Visible = true;

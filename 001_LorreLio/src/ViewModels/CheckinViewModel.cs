@@ -95,11 +95,8 @@ namespace LorreLio.ViewModels
                     ThisProperty.Contacts.Add(arg);
                 Contacts = ThisProperty.Contacts.Where(x => !x.Archived).Select(c => c.Name).ToList();
                 OnPropertyChanged("Contacts");
-                // Index Count - 1 assumes the newly added contact is last in both
-                // ThisProperty.Contacts and the filtered Contacts list. If any archived contacts
-                // exist, the index counts them too, so it no longer lines up with the non-archived
-                // names.
-                SignatureContactIndex = ThisProperty.Contacts.Count - 1;
+                // The newly added contact is last in the filtered Contacts list.
+                SignatureContactIndex = Contacts.Count - 1;
 
                 // The pad is cleared so a signature drawn for the previous contact is not carried
                 // over to the newly selected one.
@@ -130,7 +127,7 @@ namespace LorreLio.ViewModels
 
                 // An address such as "1 Main St, Springfield" gives PageTitle "1 Main St" and, on
                 // non-phone devices, SubHeading " Springfield" with newlines stripped. With no
-                // comma, SubHeading is left at its previous value.
+                // comma, SubHeading is cleared.
                 if (ThisProperty.Address.Contains(","))
                 {
                     PageTitle = ThisProperty.Address.Substring(0, ThisProperty.Address.IndexOf(","));
@@ -139,6 +136,7 @@ namespace LorreLio.ViewModels
                 else
                 {
                     PageTitle = ThisProperty.Address;
+                    SubHeading = "";
                 }
                 SummaryComment = string.Empty;
                 Step1Visible = true;
@@ -220,6 +218,7 @@ namespace LorreLio.ViewModels
                 else
                 {
                     PageTitle = ThisProperty.Address;
+                    SubHeading = "";
                 }
                 SummaryComment = string.Empty;
                 Step1Visible = true;
@@ -387,6 +386,7 @@ namespace LorreLio.ViewModels
             else
             {
                 PageTitle = ThisProperty.Address;
+                SubHeading = "";
             }
             SummaryComment = string.Empty;
             Step1Visible = true;
@@ -473,8 +473,7 @@ namespace LorreLio.ViewModels
 
         /// <summary>
         /// Rebuilds InvItemsOptions for ThisRoom, keeping Inventory entries linked to the room and
-        /// adding them in descending SortOrder. ThisRoom must be set, and ThisRoom.Inventory is
-        /// dereferenced before its null checks.
+        /// adding them in descending SortOrder. ThisRoom must be set.
         /// </summary>
         void SetInvItems()
         {
@@ -485,7 +484,7 @@ namespace LorreLio.ViewModels
             var DefaultInventory = InventoryFilters.GetFilter(ThisRoom.Type);
 
             // get all inventory ids for this room
-            var roomInvIds = ThisRoom.Inventory.Where(x => !x.Archived).Select(i => i.UUID);
+            var roomInvIds = ThisRoom.Inventory?.Where(x => !x.Archived).Select(i => i.UUID);
 
             var startingItems = new List<PropertyInventory>();
 

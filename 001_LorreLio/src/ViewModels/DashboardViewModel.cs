@@ -254,6 +254,7 @@ namespace LorreLio.ViewModels
 
                 mprop = App.YourProperties?.Where(p => p.UUID == prop.PropUUID).FirstOrDefault();
                 App.Dialogs.HideLoading();
+                if (mprop == null) return;
 
             }
             
@@ -443,6 +444,8 @@ namespace LorreLio.ViewModels
 	        }
 	        else if (action == "Clone")
 	        {
+	            // A property not held locally has no contacts or rooms here to clone.
+	            if (mProp == null) return;
 
 	            await Navi.PushPage(PageFac.GetPage(Pages.AddProperty));
 
@@ -486,11 +489,14 @@ namespace LorreLio.ViewModels
                 return;
 
             // Polls every 500 ms while the property is missing, a full sync is running, or the
-            // property is in PropertiesSyncingLocally. It leaves only once all three have cleared.
+            // property is in PropertiesSyncingLocally. It leaves once all three have cleared, or
+            // when a full sync has ended without bringing the property.
             while (mProp == null || SyncingAllProperties ||
                    App.PropertiesSyncingLocally?.Contains(view.PropUUID.Value) == true)
             {
                 mProp = App.YourProperties?.FirstOrDefault(p => p.UUID == view.PropUUID);
+                if (mProp == null && !SyncingAllProperties)
+                    return;
                 await Task.Delay(500);
             }
 

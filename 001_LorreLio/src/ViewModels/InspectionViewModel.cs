@@ -79,10 +79,9 @@ namespace LorreLio.ViewModels
                     // The pad is cleared so a signature drawn for the previous contact is not kept
                     // for the new one.
                     Pad.Clear();
-                    // The new contact was appended last, so the last index selects it; this index
-                    // counts archived contacts too, while the Contacts list shown excludes them,
-                    // so the two can differ when any contact is archived.
-                    SignatureContactIndex = ThisProperty.Contacts.Count - 1;
+                    // The new contact was appended last, so the last index of the Contacts list
+                    // shown selects it.
+                    SignatureContactIndex = Contacts.Count - 1;
                     OnPropertyChanged("SignatureContactIndex");
                 });
 
@@ -149,7 +148,7 @@ namespace LorreLio.ViewModels
                     IsDirty = false;
                     // The address is split at the first comma: "12 High St, Town" gives the title
                     // "12 High St" and the subheading " Town". Phones get no subheading, and with
-                    // no comma SubHeading keeps its earlier value.
+                    // no comma SubHeading is cleared.
                     if (ThisProperty.Address.Contains(","))
                     {
                         PageTitle = ThisProperty.Address.Substring(0, ThisProperty.Address.IndexOf(","));
@@ -159,6 +158,7 @@ namespace LorreLio.ViewModels
                     else
                     {
                         PageTitle = ThisProperty.Address;
+                        SubHeading = "";
                     }
                     
                     // A new pad is made for each report, so strokes from an earlier report never
@@ -310,7 +310,7 @@ namespace LorreLio.ViewModels
             var DefaultInventory =  InventoryFilters.GetFilter(ThisRoom.Type);
             var itms = new List<PropertyInventory>();
             
-            var roomInvIds = ThisRoom.Inventory.Where(x => x.Archived == false).Select(i => i.UUID);
+            var roomInvIds = (ThisRoom.Inventory ?? new List<PropertyRoomInventory>()).Where(x => x.Archived == false).Select(i => i.UUID);
             
             // A catalogue item qualifies when its name is in the room type's defaults, when a room
             // item links to it by PropertyInventoryId, or when a room item has the same UUID. The
@@ -403,6 +403,7 @@ namespace LorreLio.ViewModels
             else
             {
                 PageTitle = ThisProperty.Address;
+                SubHeading = "";
             }
             
             Pad = new CustomSignaturePad();

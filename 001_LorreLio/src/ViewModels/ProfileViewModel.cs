@@ -175,7 +175,7 @@ namespace LorreLio.ViewModels
         }
 
         /// <summary>
-        /// Disk reads run on a worker thread. The profile photo loads first, then the header image.
+        /// Disk reads run on the UI thread. The profile photo loads first, then the header image.
         /// A missing or blank URL falls back to the placeholder photo, and the header image is left
         /// unchanged.
         /// </summary>
@@ -183,15 +183,14 @@ namespace LorreLio.ViewModels
         {
             if(!string.IsNullOrWhiteSpace(App.User?.PhotoUrl))
             {
-                await Task.Run(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     try
                     {
                         var img = ImageService.GetFromDisk(App.User.PhotoUrl);
                         if (img != null)
                         {
-                            // This assignment and its notifications happen on the worker thread
-                            // started by Task.Run.
+                            // This assignment and its notifications happen on the UI thread.
                             UserImageSource = img;
                             PhotoText = "Update Photo";
                             OnPropertyChanged(nameof(UserImageSource));
@@ -216,7 +215,7 @@ namespace LorreLio.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(App.User?.HeaderUrl))
             {
-                await Task.Run(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     try
                     {
@@ -287,6 +286,8 @@ namespace LorreLio.ViewModels
             // progress.
             if (this.AcquireTapLock())
             {
+                try
+                {
                 var res = await ImageHelper.GetPhoto(true);
                 if(res?.bytes != null)
                 {
@@ -314,8 +315,13 @@ namespace LorreLio.ViewModels
                         App.Dialogs.Alert("Error loading profile image", "LorreLio", "OK");
                     }                                        
                 }
+                }
+                finally
+                {
+                    // Only the tap that took the lock releases it, whatever happened.
+                    this.ReleaseTapLock();
+                }
             }
-            this.ReleaseTapLock();
         }
 
         private async void btnSaveClick()

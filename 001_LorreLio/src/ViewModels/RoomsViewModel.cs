@@ -203,6 +203,7 @@ namespace LorreLio.ViewModels
             else
             {
                 PageTitle = ThisProperty.Address;
+                SubHeading = "";
             }
 
             OnPropertyChanged("PageTitle");

@@ -193,8 +193,8 @@ namespace LorreLio.ViewModels
 			var valid = false;
 			if (FirstName != null && LastName != null && Phone != null && Email != null && Password != null && ConfirmPassword != null)
 			{
-				// Reached only when all six fields are non-null. Phone is checked here but is
-				// never copied onto the User built in CreateUser.
+				// Reached only when all six fields are non-null. Phone is checked here and
+				// becomes the MobileNumber of the User built in CreateUser.
 				valid = FirstName.Length > 0 && LastName.Length > 0 && Helpers.ValidationHelper.ValidEmail(Email) && Helpers.ValidationHelper.ValidPassword(Password) && Helpers.ValidationHelper.ValidPhone(Phone);
 			}
 
@@ -296,6 +296,7 @@ namespace LorreLio.ViewModels
 				Email = this.Email,
 				FirstName = this.FirstName,
 				LastName = this.LastName,
+				MobileNumber = this.Phone,
 				Password = this.Password,
 				Status = new UserStatus() { ActiveStatus = Status.Active, LastUpdated = DateTime.UtcNow },
 				CurrentLocation = new Location()

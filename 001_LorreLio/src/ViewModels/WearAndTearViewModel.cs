@@ -177,14 +177,14 @@ namespace LorreLio.ViewModels
             SignatureVisible = false;
             ReportVisible = true;
             ThisProperty = arg;
-            ThisReport = new PropertyReport();
+            ThisReport = new PropertyReport() { UUID = Guid.NewGuid() };
             ThisReport.ReportName = "Wear and Tear Report";
             ThisReport.ReportType = "WearTear";
             Signature = String.Empty;
 
             // A reference report passed in by the sender takes priority. Otherwise the latest
             // check-in for the property is used, with the type matched case-insensitively.
-            PropertyReport CheckInReports = ReferenceReport != null ? RepSvc.List().FirstOrDefault(x => x.UUID == ReferenceReport.UUID) :
+            PropertyReport CheckInReports = ReferenceReport != null ? RepSvc.ListArchived().FirstOrDefault(x => x.UUID == ReferenceReport.UUID) :
                RepSvc.List().Where(c => c.ReportType.ToLower() == "checkin" && c.PropertyUUID == arg.UUID).OrderBy(c => c.Date).LastOrDefault();
 
             var CheckOutReports = RepSvc.List().Where(c => c.PropertyUUID == arg.UUID).OrderBy(c => c.Date).LastOrDefault();
@@ -453,8 +453,8 @@ namespace LorreLio.ViewModels
                             SignatureContactIndex = -1;
                             if (ThisReport.Signatures == null)
                                 ThisReport.Signatures = new List<Signature>();
-                            // The new signature is stored with ThisReport.UUID, which is only
-                            // assigned during Save, so this assumes the report already has an id.
+                            // The new signature is stored with ThisReport.UUID, given when the report
+                            // is loaded; Save gives the report its final id and repoints the signatures.
                             // The pad is then replaced and the contact picker reset so the next
                             // contact starts with a blank pad.
                             ThisReport.Signatures.Add(new Signature

@@ -39,13 +39,13 @@ namespace LorreLio.Views
 						// A cached navigation page from ViewModelLocator is reused when present;
 						// otherwise a new one wraps the located page.
 						Detail = ViewModelLocator.DashboardNavigation ?? new NavigationPage(ViewModelLocator.Dashboard);
-						// Clearing the selection lets the same entry be picked again later, since
-						// ItemSelected only fires when the selection changes.
-						menuPage.ListView.SelectedItem = null;
 						// App navigation must follow the new detail page, or pushes would go to
 						// the page that was replaced.
 						App.SetNavService(Detail);
 					}
+					// Clearing the selection lets the same entry be picked again later, since
+					// ItemSelected only fires when the selection changes.
+					menuPage.ListView.SelectedItem = null;
 				}
 				else if (item.TargetType == typeof(Profile))
 				{

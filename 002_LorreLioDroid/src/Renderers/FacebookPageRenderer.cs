@@ -12,8 +12,8 @@ using Xamarin.Forms.Platform.Android;
 namespace LorreLio.Droid.Renderers
 {
     /// <summary>
-    /// This opens the Facebook OAuth login whenever the page's element changes, including when it
-    /// is set to null.
+    /// This opens the Facebook OAuth login whenever the page gets a new element, not when it is
+    /// torn down.
     /// </summary>
     public class FacebookPageRenderer : PageRenderer
     {
@@ -22,6 +22,7 @@ namespace LorreLio.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null) return;
 
             // activity is null when Context is not an Activity, and StartActivity below would then
             // throw.

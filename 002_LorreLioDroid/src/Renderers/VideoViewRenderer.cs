@@ -42,6 +42,7 @@ namespace LorreLio.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<LorreLio.Abstracts.VideoView> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null) return;
 
             // The shared element pauses and resumes playback through these actions, which do
             // nothing until the player exists.

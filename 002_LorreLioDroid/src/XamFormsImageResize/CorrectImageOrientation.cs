@@ -26,7 +26,7 @@ namespace XamFormsImageResize {
       // the same photo.
       var exif = new ExifInterface( filename );
 
-      // A missing tag yields 0, which lands in the default branch below and is rotated 90 degrees.
+      // A missing tag yields 0 (Undefined), which is left as it is.
       Orientation orientation = ( Orientation )exif.GetAttributeInt( ExifInterface.TagOrientation, 0 );
 
       Bitmap rotatedImage = originalImage;
@@ -53,6 +53,7 @@ namespace XamFormsImageResize {
           matrix.Dispose();
           matrix = null;
           break;
+        case Orientation.Undefined:
         case Orientation.Normal:
         case Orientation.FlipHorizontal:
         case Orientation.FlipVertical:
@@ -61,7 +62,6 @@ namespace XamFormsImageResize {
         case Orientation.Transverse:
           //Do nothing
           break;
-        case Orientation.Undefined:
         default:
           matrix.PreRotate( 90 );//rotate 90 degrees clockwise
           rotatedImage = Bitmap.CreateBitmap( originalImage, 0, 0, rotatedImage.Width, rotatedImage.Height, matrix, false );
@@ -70,9 +70,9 @@ namespace XamFormsImageResize {
           break;
       }
 
-      // When no rotation happened rotatedImage is this same bitmap, and it is recycled here before
-      // being compressed below.
-      originalImage.Recycle();
+      // When no rotation happened rotatedImage is this same bitmap, so it is kept for the compress below.
+      if( rotatedImage != originalImage )
+        originalImage.Recycle();
 
       using( var resizedImage = new MemoryStream() ) {
         // PNG is lossless, so the quality value of 100 has no effect on the output size.

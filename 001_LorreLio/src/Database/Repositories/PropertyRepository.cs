@@ -27,7 +27,8 @@ namespace LorreLio.Database.Repositories
             SQLiteConnection connection = DBServ.Db;
 
             connection.BeginTransaction();
-
+            try
+            {
             foreach (PropertyInventory entity in entities)
             {
                 connection.CreateCommand("INSERT INTO PropertyInventory (UUID,PropertyRoomId,Name,\"Group\",Selected,Condition,Cleanliness,\"Add\",\"Update\",\"Delete\",Archived) VALUES " +
@@ -36,15 +37,21 @@ namespace LorreLio.Database.Repositories
                     entity.PropertyRoomId.ToString(),
                     "" + entity.Name,
                     "" + entity.Group,
-                    entity.Selected.ToString(),
+                    entity.Selected,
                     "" + entity.Condition,
                     "" + entity.Cleanliness,
-                    entity.Add.ToString(),
-                    entity.Update.ToString(),
-                    entity.Delete.ToString(),
-                    entity.Archived.ToString()).ExecuteNonQuery();
+                    entity.Add,
+                    entity.Update,
+                    entity.Delete,
+                    entity.Archived).ExecuteNonQuery();
             }
             connection.Commit();
+            }
+            catch
+            {
+                connection.Rollback();
+                throw;
+            }
             connection.Close();
         }
     }

@@ -264,7 +264,8 @@ namespace LorreLio.ViewModels.Property
                         FurnishedSelectedIndex = Furnished.IndexOf(arg.Furnishings);
                         PhotoBinary = arg.PhotoBinary;
                         ImageUrl = arg.ImageUrl;
-                        Rooms = arg.Rooms;
+                        // A copy, so the rooms of the property they came from keep their own UUIDs.
+                        Rooms = Newtonsoft.Json.JsonConvert.DeserializeObject<List<PropertyRooms>>(Newtonsoft.Json.JsonConvert.SerializeObject(arg.Rooms));
                         // Fresh room and inventory UUIDs keep the copied rooms from clashing with
                         // the rooms of the property they came from; each inventory item is pointed
                         // at its room's new UUID.
@@ -346,6 +347,10 @@ namespace LorreLio.ViewModels.Property
                 LandlordEmail = Landlord.EmailAddress;
                 LandlordPhone = Landlord.PhoneNumber;
                 LandlordName = Landlord.Name;
+            }
+            else
+            {
+                LandlordEmail = LandlordPhone = LandlordName = "";
             }
 
             // An unknown stored value gives -1 here, and saving then fails as above.

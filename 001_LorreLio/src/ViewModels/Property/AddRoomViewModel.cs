@@ -209,6 +209,7 @@ namespace LorreLio.ViewModels.Property
             else
             {
                 PageTitle = ThisProperty.Address;
+                SubHeading = "";
             }
             OnPropertyChanged("ThisRoom");
             OnPropertyChanged("Inventory");
@@ -244,6 +245,7 @@ namespace LorreLio.ViewModels.Property
                         inv.SelectedImageSource = ImageSource.FromFile("unselected.png");
                     }
 
+                    inv.IsHidden = false;
                     Inventory.Add(inv);
                     OnPropertyChanged("SelectedImageSource");
                 }

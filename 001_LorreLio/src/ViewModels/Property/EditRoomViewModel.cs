@@ -200,14 +200,14 @@ namespace LorreLio.ViewModels.Property
                     var DefaultInventory = InventoryFilters.GetFilter(arg.Type);
 
                     Inventory = new List<PropertyInventory>();
-                    var roomInvIds = ThisRoom.Inventory.Select(i => i.UUID);
+                    var roomInvIds = (ThisRoom.Inventory ?? new List<PropertyRoomInventory>()).Select(i => i.UUID);
                     // An item is included if its name is in the room type's default list, or if
                     // the room's links point at it, or if its UUID matches one of the link UUIDs.
                     foreach (var item in App.AllInventory.Where(o => DefaultInventory.Contains(o.Name) || ((arg.Inventory != null && arg.Inventory.Any(c => c.PropertyInventoryId == o.UUID))) || roomInvIds.Contains(o.UUID)))
                     {
                         // De-duplicated by name. The first item with a given name wins, so later
-                        // items with the same name are dropped.
-                        if (!Inventory.Any(i => i.Name == item.Name))
+                        // items with the same name are dropped unless the room links them.
+                        if (!Inventory.Any(i => i.Name == item.Name) || (arg.Inventory != null && arg.Inventory.Any(c => c.PropertyInventoryId == item.UUID)))
                             Inventory.Add(item);
                     }
 
@@ -255,6 +255,7 @@ namespace LorreLio.ViewModels.Property
                     else
                     {
                         PageTitle = ThisProperty?.Address;
+                        SubHeading = "";
                     }
                     
                     SubHeaderTitle = "Edit Room";

@@ -58,6 +58,7 @@ namespace LorreLio.ViewModels.Property
                 {
                     // Reached when arg is null too, so a null property throws here.
                     PageTitle = arg.Address;
+                    SubHeading = "";
                 }
 
                 OnPropertyChanged("PageTitle");

@@ -161,6 +161,7 @@ namespace LorreLio.ViewModels.Property.Contacts
             PhoneNumber = string.Empty;
             Address = string.Empty;
             ReportHeader = false;
+            ContactTypeSelectedIndex = 1;
             PropertyId = selectedProperty.UUID;
             ContactImageSource = ImageSource.FromFile("contacttenantphoto.png");
             PhotoBinary = null;
@@ -176,9 +177,8 @@ namespace LorreLio.ViewModels.Property.Contacts
             }
             else
             {
-                // Without a comma SubHeading is not cleared, so a value from an earlier property
-                // can remain.
                 PageTitle = selectedProperty.Address;
+                SubHeading = "";
             }
 
             // Properties here are plain auto-properties, so the view only refreshes through these

@@ -111,7 +111,7 @@ namespace LorreLio.ViewModels.Property.Contacts
             MessagingCenter.Subscribe<EditContactViewModel, PropertyContact>(this, LorreLio.Helpers.Messages.ContactSaved, (sender, arg) =>
             {
                 // Unlike the add handler this has no null check and throws if ThisProperty is
-                // unset; Address and ReportHeader are not copied over.
+                // unset.
                 foreach(var item in ThisProperty.Contacts)
                 {
                     if(item.UUID == arg.UUID)
@@ -122,6 +122,8 @@ namespace LorreLio.ViewModels.Property.Contacts
                         item.ContactType = arg.ContactType;
                         item.PhotoBinary = arg.PhotoBinary;
                         item.Archived = arg.Archived;
+                        item.Address = arg.Address;
+                        item.ReportHeader = arg.ReportHeader;
                     }
                 }
                 GetData();

@@ -209,6 +209,7 @@ namespace LorreLio.ViewModels.Property.Contacts
                 else
                 {
                     PageTitle = ThisProperty.Address;
+                    SubHeading = "";
                 }
 
                 PhotoBinary = arg.PhotoBinary;

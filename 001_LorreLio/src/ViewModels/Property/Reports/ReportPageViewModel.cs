@@ -66,14 +66,17 @@ namespace LorreLio.ViewModels.Property.Reports
 
                 // Text before the first comma becomes the title and the rest the subheading. For
                 // "1 High St, Leeds\nLS1" that gives "1 High St" and " LeedsLS1". With no comma
-                // the subheading is left unchanged.
+                // the subheading is cleared.
                 if (arg.Address.Contains(","))
                 {
                     PageTitle = arg.Address.Substring(0, arg.Address.IndexOf(","));
                     SubHeading = arg.Address.Substring(arg.Address.IndexOf(",") + 1).Replace("\n", "");
                 }
                 else
+                {
                     PageTitle = arg.Address;
+                    SubHeading = "";
+                }
                 OnPropertyChanged("PageTitle");
                 OnPropertyChanged("SubHeading");
                 OnPropertyChanged("ShowSubHeading");

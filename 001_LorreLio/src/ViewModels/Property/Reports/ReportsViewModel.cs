@@ -266,13 +266,13 @@ namespace LorreLio.ViewModels.Property.Reports
                     BackgroundColor =  System.Drawing.Color.FromArgb(0xFF, 0xc0, 00)
                 });
                 // Sync is per property, not per report. Publishing pushes everything pending for
-                // the report's own property. The success toast follows any completed
-                // call; response is not checked.
+                // the report's own property. A failed push shows its error in place of the
+                // success toast.
                 var response = await Sync.SyncToAPI(arg.PropertyUUID.Value);
-                App.Dialogs.Toast(new ToastConfig("Report Published Successfully"){
+                App.Dialogs.Toast(new ToastConfig(response.Success ? "Report Published Successfully" : response.Errors){
                     MessageTextColor = System.Drawing.Color.White,
                     Duration = TimeSpan.FromSeconds(5),
-                    BackgroundColor =  System.Drawing.Color.FromArgb(0x70, 0xAD, 0x47)
+                    BackgroundColor =  response.Success ? System.Drawing.Color.FromArgb(0x70, 0xAD, 0x47) : System.Drawing.Color.Red
                 });
             });
 
@@ -287,10 +287,10 @@ namespace LorreLio.ViewModels.Property.Reports
                     BackgroundColor =  System.Drawing.Color.FromArgb(0xFF, 0xc0, 00)
                 });
                 var response = await Sync.SyncToAPI(arg.PropertyUUID.Value);
-                App.Dialogs.Toast(new ToastConfig("Report Published Successfully"){
+                App.Dialogs.Toast(new ToastConfig(response.Success ? "Report Published Successfully" : response.Errors){
                     MessageTextColor = System.Drawing.Color.White,
                     Duration = TimeSpan.FromSeconds(5),
-                    BackgroundColor =  System.Drawing.Color.FromArgb(0x70, 0xAD, 0x47)
+                    BackgroundColor =  response.Success ? System.Drawing.Color.FromArgb(0x70, 0xAD, 0x47) : System.Drawing.Color.Red
                 });
             });
 

@@ -34,6 +34,7 @@ namespace IconApp.Droid.Renderers
     protected override void OnElementChanged(ElementChangedEventArgs<IconView> e)
     {
       base.OnElementChanged(e);
+      if (e.NewElement == null) return;
       // The native ImageView is created only on first attach; later element swaps reuse it.
       if (e.OldElement == null)
         SetNativeControl(new Android.Widget.ImageView(Context));

@@ -3,6 +3,7 @@ using LorreLio.Models;
 using LorreLio.ViewModels;
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -106,8 +107,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 // Expansion fires only when a tag is followed by two spaces or by a period and a
                 // space; the replacement keeps a single trailing space. With tag "gc" and text
                 // "good condition", "gc. " becomes "good condition ".
-                updateText = updateText.Replace(item.Tag + "  ", item.Text + " ");
-                updateText = updateText.Replace(item.Tag + ". ", item.Text + " ");
+                updateText = Regex.Replace(updateText, @"(?<!\w)" + Regex.Escape("" + item.Tag) + "  ", m => item.Text + " ");
+                updateText = Regex.Replace(updateText, @"(?<!\w)" + Regex.Escape("" + item.Tag) + @"\. ", m => item.Text + " ");
             }
             // Assigning Text raises TextChanged again; the second pass finds nothing left to
             // replace, so this guard ends the recursion.
@@ -195,8 +196,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             string updateText = e.NewTextValue;
             foreach (var item in App.Shortcuts)
             {
-                updateText = updateText.Replace(item.Tag + "  ", item.Text + " ");
-                updateText = updateText.Replace(item.Tag + ". ", item.Text + " ");
+                updateText = Regex.Replace(updateText, @"(?<!\w)" + Regex.Escape("" + item.Tag) + "  ", m => item.Text + " ");
+                updateText = Regex.Replace(updateText, @"(?<!\w)" + Regex.Escape("" + item.Tag) + @"\. ", m => item.Text + " ");
             }
 
             // Writing back only on a change stops the TextChanged handler from re-entering without

@@ -4,6 +4,7 @@ using LorreLio.Models;
 using LorreLio.Views.Controls;
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -57,8 +58,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 // A tag expands only once it is followed by two spaces or by a period and a space,
                 // so a tag typed mid-word or still being typed stays as it is. Example: "wd.  "
                 // becomes the shortcut text plus one space.
-                body = body.Replace(shortcut.Tag + "  ", shortcut.Text + " ");
-                body = body.Replace(shortcut.Tag + ". ", shortcut.Text + " ");
+                body = Regex.Replace(body, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + "  ", m => shortcut.Text + " ");
+                body = Regex.Replace(body, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + @"\. ", m => shortcut.Text + " ");
             }
 
             // Setting Text raises TextChanged again; comparing first stops the loop, because the
@@ -114,8 +115,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             {
                 // Same expansion rule as the notes field, applied to whichever editor raised the
                 // event.
-                body = body.Replace(shortcut.Tag + "  ", shortcut.Text + " ");
-                body = body.Replace(shortcut.Tag + ". ", shortcut.Text + " ");
+                body = Regex.Replace(body, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + "  ", m => shortcut.Text + " ");
+                body = Regex.Replace(body, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + @"\. ", m => shortcut.Text + " ");
             }
 
             if (c.Text != body)

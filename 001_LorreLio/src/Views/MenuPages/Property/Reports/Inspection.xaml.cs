@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -91,8 +92,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                     // Only a tag followed by two spaces or by ". " is expanded, so a tag inside a
                     // longer word is left alone. Either form collapses to the phrase plus one
                     // space, e.g. "gd  " becomes "good condition ".
-                    enteredText = enteredText.Replace(shortcut.Tag + "  ", shortcut.Text + " ");
-                    enteredText = enteredText.Replace(shortcut.Tag + ". ", shortcut.Text + " ");
+                    enteredText = Regex.Replace(enteredText, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + "  ", m => shortcut.Text + " ");
+                    enteredText = Regex.Replace(enteredText, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + @"\. ", m => shortcut.Text + " ");
                 }
                 // Setting Text raises TextChanged again. The second pass finds nothing left to
                 // replace, so this check stops the loop.
@@ -178,8 +179,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 var enteredText = e.NewTextValue;
                 foreach (var shortcut in App.Shortcuts)
                 {
-                    enteredText = enteredText.Replace(shortcut.Tag + "  ", shortcut.Text + " ");
-                    enteredText = enteredText.Replace(shortcut.Tag + ". ", shortcut.Text + " ");
+                    enteredText = Regex.Replace(enteredText, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + "  ", m => shortcut.Text + " ");
+                    enteredText = Regex.Replace(enteredText, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + @"\. ", m => shortcut.Text + " ");
                 }
                 if (editor.Text != enteredText)
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LorreLio.ViewModels;
@@ -68,8 +69,8 @@ namespace LorreLio.Views.MenuPages.Property.Reports.Types
                 // A tag expands only when followed by two spaces or by ". ", and that ending
                 // becomes one space. For example, a tag followed by two spaces becomes its
                 // shortcut text followed by one space.
-                text = text.Replace(shortcut.Tag + "  ", shortcut.Text + " ");
-                text = text.Replace(shortcut.Tag + ". ", shortcut.Text + " ");
+                text = Regex.Replace(text, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + "  ", m => shortcut.Text + " ");
+                text = Regex.Replace(text, @"(?<!\w)" + Regex.Escape("" + shortcut.Tag) + @"\. ", m => shortcut.Text + " ");
             }
             // Setting Text raises TextChanged again. Assigning only when the text changed stops
             // that second call from looping.
