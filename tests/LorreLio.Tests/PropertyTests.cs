@@ -174,6 +174,13 @@ namespace LorreLio.Tests
             Assert.Single(Summaries(server));
             phone.Do("tap Download");
             Phone.Until(() => Rows(phone, "PropertyRooms") == 13);
+            // A property the server never took stays on the phone when released while the server is down.
+            Add(phone, "Church", "14 Church Lane");
+            server.Dispose();
+            var said = phone.Await("tap Download#2", "Syncing property");
+            for (int i = 0; i < 10; i++) said += phone.Do("");
+            Assert.DoesNotContain("Clearing local property data", said);
+            Assert.Equal(26, Rows(phone, "PropertyRooms"));
         }
 
         [Fact]

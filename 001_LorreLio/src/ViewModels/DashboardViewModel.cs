@@ -313,18 +313,21 @@ namespace LorreLio.ViewModels
                     }
                     else
                     {
-                        // Switching off sends the locally held copy to the server before clearing
-                        // it from the device.
+                        // Switching off sends the locally held copy to the server, and clears it
+                        // from the device only once the server has taken it.
                         if (mprop != null)
                         {
                             App.Dialogs.ShowLoading("Syncing property - please wait...");
 
-                            await Sync.SyncToAPI(prop.PropUUID);
+                            var pushed = await Sync.SyncToAPI(prop.PropUUID);
 
                             App.Dialogs.HideLoading();
+                            if (pushed.Success)
+                            {
                             App.Dialogs.ShowLoading("Clearing local property data...");
                             await Sync.ClearLocalProperty(prop.PropUUID.Value);
                             App.Dialogs.HideLoading();
+                            }
                         }
 
                         var mAutoProp = UnfilteredItems.FirstOrDefault(i => i.PropUUID == prop.PropUUID);
