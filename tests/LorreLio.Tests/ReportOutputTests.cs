@@ -14,7 +14,8 @@ namespace LorreLio.Tests
 
         /// <summary>Ann's property as another device published it (addv2): from check-in to check-out the walls went Good to
         /// Bad (a photo at check-in), the door Good to Ok; the ceiling and the keys (compared by notes) stayed; the utility
-        /// room's meter moved. A landlord and two tenants. An appointment today makes sign-in download it.</summary>
+        /// room's meter moved. A landlord and two tenants. With draft, also an inspection in March kept as a draft (archived, as
+        /// the app keeps drafts). An appointment today makes sign-in download it.</summary>
         static (Backend, Phone, string Token, Guid CheckIn) Start(bool draft = false)
         {
             var server = new Backend();

@@ -143,7 +143,7 @@ namespace LorreLio.Tests
         public void PublishingWithTheServerDownSaysSo()
         {
             var (server, phone, _) = Start(checkedIn: true);
-            using (phone)
+            using (server) using (phone)
             {
                 Do(phone, "tap Create Reports", "Inspection", "tap Bedroom", "tap Walls", "tap GOOD", "tap DONE", "tap DONE", "tap FINISH");
                 server.Dispose();
