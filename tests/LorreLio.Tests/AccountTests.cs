@@ -101,10 +101,13 @@ namespace LorreLio.Tests
             Assert.Equal(File.ReadAllBytes(photo), http.GetByteArrayAsync((string)user["PhotoUrl"]).Result);
             Assert.Equal(File.ReadAllBytes(logo), http.GetByteArrayAsync((string)user["HeaderUrl"]).Result);
 
+            server.Call(HttpMethod.Put, "admin/users/ann@example.com", new { GroupName = "North Group" });
             using var again = new Phone(server, data);
             foreach (var step in new[] { "menu My Profile", "tap ic_keyboard_arrow_down_black_24dp.png", "tap ic_keyboard_arrow_down_black_24dp.png", "wait Our own terms" })
                 again.Do(step);
             Assert.Matches("69 bytes\n.*Update Photo\n.*Acme Lets\n.*Ann Archer\n.*07700 900123\n(.|\n)*Insert your Logo\n.*69 bytes\n(.|\n)*Leeds\n(.|\n)*Our own terms", again.Show());
+            Assert.Contains("[toast] Profile saved", again.Await("tap ic_check_circle_white_tiny.png", "[toast]"));
+            Assert.Equal("Acme Lets", (string)server.Call(HttpMethod.Put, "admin/users/ann@example.com", new { })["FirstName"]);
         }
 
         [Fact]

@@ -139,9 +139,9 @@ namespace LorreLio.ViewModels
             // App.User.
             if (App.User != null)
             {
-                // GroupName takes priority when present, so the first-name field shows the group
-                // name for users that have one.
-                FirstName = App.User.GroupName ?? App.User.FirstName;
+                // The first-name field shows the user's own first name, which save writes back;
+                // a group name is not the user's to edit here.
+                FirstName = App.User.FirstName;
                 LastName = App.User.LastName;
                 Email = App.User.Email;
                 MobileNumber = App.User.MobileNumber;
