@@ -18,7 +18,7 @@ namespace LorreLio.Views
 
 			// Opens the side menu whenever any view model sends the ShowMenu message; the string
 			// payload is ignored.
-			MessagingCenter.Subscribe<ViewModels.BaseViewModel, string>(this, Messages.ShowMenu, (arg, sender) =>
+			MessagingCenter.Subscribe<ViewModels.BaseViewModel, string>(this, Messages.ShowMenu, (sender, arg) =>
 			{
 				IsPresented = true;
 			});

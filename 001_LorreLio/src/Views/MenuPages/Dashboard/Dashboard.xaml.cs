@@ -51,12 +51,11 @@ namespace LorreLio.Views.MenuPages.Dashboard
                 // item. If the template nesting changes, this lookup can return the wrong object.
                 if (swipeGestureGrid.Parent != null && swipeGestureGrid.Parent.Parent != null && swipeGestureGrid.Parent.Parent.BindingContext != null)
                 {
-                    DashboardViewModel _context = null;
-                    _context = ViewModelLocator.DashboardViewModel;
+                    DashboardViewModel viewModel = ViewModelLocator.DashboardViewModel;
                     // CanExecute is checked with null, but Execute receives the item.
-                    if (_context != null && _context.SwipeToEditCommand.CanExecute(null))
+                    if (viewModel != null && viewModel.SwipeToEditCommand.CanExecute(null))
                     {
-                        _context.SwipeToEditCommand.Execute(swipeGestureGrid.Parent.Parent.BindingContext);
+                        viewModel.SwipeToEditCommand.Execute(swipeGestureGrid.Parent.Parent.BindingContext);
                     }
                 }
             }
@@ -75,12 +74,10 @@ namespace LorreLio.Views.MenuPages.Dashboard
                 SwipeGestureGrid swipeGestureGrid = (SwipeGestureGrid)sender;
                 if (swipeGestureGrid.Parent != null && swipeGestureGrid.Parent.Parent != null && swipeGestureGrid.Parent.Parent.BindingContext != null)
                 {
-                    DashboardViewModel _context = null;
-                    
-                    _context = ViewModelLocator.DashboardViewModel;
-                    if (_context != null && _context.GoToPropertyDetailsCommand.CanExecute(null))
+                    DashboardViewModel viewModel = ViewModelLocator.DashboardViewModel;
+                    if (viewModel != null && viewModel.GoToPropertyDetailsCommand.CanExecute(null))
                     {
-                        _context.GoToPropertyDetailsCommand.Execute(swipeGestureGrid.Parent.Parent.BindingContext);
+                        viewModel.GoToPropertyDetailsCommand.Execute(swipeGestureGrid.Parent.Parent.BindingContext);
                     }
                 }
             }

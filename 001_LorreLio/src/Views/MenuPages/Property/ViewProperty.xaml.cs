@@ -140,9 +140,9 @@ namespace LorreLio.Views.MenuPages.Property
 		
         public async void Tab4(object sender, EventArgs e)
 		{
-            // The value is never used; the property is only read before any of the report messages
-            // below are sent.
-            var dummy = ViewModelLocator.CreateReportViewModel;
+            // The property is only read, so that its view model exists before any of the report
+            // messages below are sent.
+            _ = ViewModelLocator.CreateReportViewModel;
 
 			// This is sent before the sheet opens, so listeners get it even when the user then
 			// cancels.

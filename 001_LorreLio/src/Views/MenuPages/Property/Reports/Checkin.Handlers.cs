@@ -20,18 +20,18 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 			ViewModelLocator.CheckinViewModel.RefreshScreen();
 		}
 
-		private async void PhotoIcon_OnClicked(object sender, EventArgs e)
+		private async void GridTemplate_CheckInventory(object sender, EventArgs e)
 		{
 			if (sender is SwipeGestureGrid)
 			{
-				SwipeGestureGrid SenderFrame = (sender) as SwipeGestureGrid;
+				SwipeGestureGrid grid = sender as SwipeGestureGrid;
 				// The inventory item is the binding context two levels above the tapped grid. The
 				// command receives that object, not the grid.
-				if (SenderFrame.Parent != null && SenderFrame.Parent.Parent != null && SenderFrame.Parent.Parent.BindingContext != null)
+				if (grid.Parent != null && grid.Parent.Parent != null && grid.Parent.Parent.BindingContext != null)
 				{
 					var ViewModel = ViewModelLocator.CheckinViewModel;
 					if (ViewModel != null && ViewModel.CheckInventoryCommand.CanExecute(null))
-						ViewModel.CheckInventoryCommand.Execute(SenderFrame.Parent.Parent.BindingContext);
+						ViewModel.CheckInventoryCommand.Execute(grid.Parent.Parent.BindingContext);
 				}
 			}
 		}
@@ -43,17 +43,15 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 			MessagingCenter.Send(this, "PopulateSearchItems");
 			if (sender is Entry)
 			{
-				var SenderEntry = (sender) as Entry;
 				string Filter = this.Search.Text;
-				ListView SearchListView = listView;
-				SearchListView.BeginRefresh();
+				listView.BeginRefresh();
 				// Only re-filter when the text differs, ignoring case, from the selected item's
 				// text. This keeps a chosen item from re-filtering the list to itself.
-				if (SearchListView == null || SearchListView.SelectedItem == null || !SearchListView.SelectedItem.ToString().ToLower().Equals(Filter.ToLower()))
+				if (listView == null || listView.SelectedItem == null || !listView.SelectedItem.ToString().ToLower().Equals(Filter.ToLower()))
 				{
 					MessagingCenter.Send(this, "UpdateSearch", Filter);
 				}
-				SearchListView.EndRefresh();
+				listView.EndRefresh();
 			}
 		}
 
@@ -70,10 +68,10 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 			NotesEntry.Focus();
 		}
 
-		public async void LoadRoomItemsList(int rid)
+		public async void ScrollInspectionTo(int y)
 		{
-			// rid is used directly as the vertical scroll offset, without animation.
-			await this.InspectionScroll.ScrollToAsync(0, rid, false);
+			// y is used directly as the vertical scroll offset, without animation.
+			await this.InspectionScroll.ScrollToAsync(0, y, false);
 		}
 
 	}

@@ -5,7 +5,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 {
     public partial class Checkin : BaseContentPage
     {
-        //Builds the row shown for each room in the room list
+        //Builds the row shown for each item in the room list
         ViewCell CreateRoomItemCell()
         {
             var cell = new ViewCell();

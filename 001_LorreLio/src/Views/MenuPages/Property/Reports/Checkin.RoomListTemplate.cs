@@ -32,18 +32,18 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                     GestureRecognizers ={gestureRecognizer}
                 };
 
-                Grid grid2 = new Grid
+                Grid grid = new Grid
                 {
                     BackgroundColor = Color.White,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand
                 };
                 // Two star columns split the row width equally between the title and the image.
-                grid2.ColumnDefinitions.Add(new ColumnDefinition
+                grid.ColumnDefinitions.Add(new ColumnDefinition
                 {
                     Width = GridLength.Star
                 });
-                grid2.ColumnDefinitions.Add(new ColumnDefinition
+                grid.ColumnDefinitions.Add(new ColumnDefinition
                 {
                     Width = GridLength.Star
                 });
@@ -73,10 +73,10 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 img.SetDynamicResource(Image.StyleProperty, "reportImageStyle");
 
 
-                grid2.Children.Add(textLabel);
-                grid2.Children.Add(img);
+                grid.Children.Add(textLabel);
+                grid.Children.Add(img);
 
-                stackLayout.Children.Add(grid2);
+                stackLayout.Children.Add(grid);
 
                 // The factory runs once per created cell, so each row gets its own recognizer and
                 // views.

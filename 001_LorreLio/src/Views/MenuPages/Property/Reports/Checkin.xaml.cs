@@ -166,12 +166,12 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 
         private async void GridTemplate_Tapped(object sender, EventArgs e)
         {
-            var parent = sender as Abstracts.SwipeGestureGrid;
+            var grid = sender as Abstracts.SwipeGestureGrid;
             // A row left slid sideways is animated back to its resting place on tap.
-            if (parent != null && parent.TranslationX != 0)
+            if (grid != null && grid.TranslationX != 0)
             {
                 await Task.Delay(100);
-                await parent.TranslateTo(0, 0, 100, Easing.SinIn);
+                await grid.TranslateTo(0, 0, 100, Easing.SinIn);
             }
         }
 
@@ -202,9 +202,9 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 
             // Writing back only on a change stops the TextChanged handler from re-entering without
             // end.
-            if (((Editor)entry).Text != updateText)
+            if (entry.Text != updateText)
             {
-                ((Editor)entry).Text = updateText;
+                entry.Text = updateText;
             }
         }
 
@@ -214,10 +214,10 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 
             // The placeholder text is cleared on first focus, so the user starts typing into an
             // empty field.
-            if (((Editor)entry).Text == "SUMMARY COMMENT")
+            if (entry.Text == "SUMMARY COMMENT")
             {
                 entry.Focused -= C_Focused;
-                ((Editor)entry).Text = "";
+                entry.Text = "";
             }
         }
     }

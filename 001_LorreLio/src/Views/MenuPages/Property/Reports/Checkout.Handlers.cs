@@ -15,7 +15,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 {
     public partial class Checkout : BaseContentPage
     {
-        private async void Button_OnClicked(object sender, EventArgs e)
+        private async void CloseInspection(object sender, EventArgs e)
         {
             // The save is awaited before refreshing so the screen reflects the saved inventory.
             await ViewModelLocator.CheckOutViewModel.SaveInventoryAsync(true);
@@ -27,7 +27,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
         /// Handler for a swipe on an inventory row; the row's item is taken from the binding
         /// context two levels up the visual tree.
         /// </summary>
-        async private void WhenToDoSwipeGesture(object sender, EventArgs e)
+        async private void GridTemplate_CheckInventory(object sender, EventArgs e)
         {
             if (sender is SwipeGestureGrid item)
             {
@@ -49,19 +49,19 @@ namespace LorreLio.Views.MenuPages.Property.Reports
             // The half-second delay lets the triggering UI settle before focus moves to the notes
             // field.
             await Task.Delay(500);
-            ((VisualElement)NotesEntry).Focus();
+            NotesEntry.Focus();
         }
 
         async private void FocusOnNotesEntry(object sender, EventArgs e)
         {
             await Task.Delay(500);
-            ((VisualElement)NotesEntry).Focus();
+            NotesEntry.Focus();
         }
 
-        async private void ScrollInspectionTo(int arg)
+        async private void ScrollInspectionTo(int y)
         {
-            // Scrolls vertically to arg with no animation; horizontal position stays at zero.
-            await InspectionScroll.ScrollToAsync(0, arg, false);
+            // Scrolls vertically to y with no animation; horizontal position stays at zero.
+            await InspectionScroll.ScrollToAsync(0, y, false);
         }
     }
 }

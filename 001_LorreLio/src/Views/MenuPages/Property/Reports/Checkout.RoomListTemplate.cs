@@ -51,7 +51,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 				return new ViewCell {
 					View = new StackLayout {
 						Orientation = StackOrientation.Horizontal,
-						BackgroundColor = Color.FromRgb(255, 255, 255),// For Noraml Cell Color is White
+						BackgroundColor = Color.White,
 						GestureRecognizers = {
 							tapGesture
 						},
@@ -61,7 +61,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 							new Grid {
 								// Three equal star columns split the row width into thirds: title,
 								// check-in photo, check-out photo.
-								BackgroundColor = Color.FromRgb(255, 255, 255), // For Noraml Cell Color is White
+								BackgroundColor = Color.White,
 								HorizontalOptions = LayoutOptions.FillAndExpand,
 								VerticalOptions = LayoutOptions.FillAndExpand,
 								ColumnDefinitions = {

@@ -14,7 +14,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 				await ViewModelLocator.InspectionViewModel.SaveInventoryAsync(true);
 				ViewModelLocator.InspectionViewModel.RefreshScreen();
 			}
-			private async void CheckButton_Clicked(object sender, EventArgs e)
+			private async void GridTemplate_CheckInventory(object sender, EventArgs e)
 			{ 
 				var gestureGrid = sender as SwipeGestureGrid;
 				// The swiped grid sits two levels below the item row, and that row's binding
@@ -35,9 +35,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 				MessagingCenter.Send<Inspection>(this, "PopulateSearchItems");
 				if (sender is Entry)
 				{
-					var entry = (Entry)sender;
 					var query = Search.Text;
-					var listView = this.listView;
 					listView.BeginRefresh();
 					// Search is re-sent only when the selected item's text differs from the query,
 					// ignoring case.
@@ -62,10 +60,10 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 				NotesEntry.Focus();
 			}
 
-			private async void InspectionScroll_Scrolled(int arg)
+			private async void ScrollInspectionTo(int y)
 			{
 				// Scrolls only vertically, jumping straight to the offset without animation.
-				await InspectionScroll.ScrollToAsync(0, arg, false);
+				await InspectionScroll.ScrollToAsync(0, y, false);
 			}
     }
 }

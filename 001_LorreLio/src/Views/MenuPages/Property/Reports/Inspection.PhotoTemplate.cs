@@ -6,7 +6,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 {
     public partial class Inspection : BaseContentPage
     {
-        private DataTemplate LoadDataTemplate1()
+        private DataTemplate CreatePhotoTemplate()
         {
             // The factory lambda runs once per list item, so each photo gets its own Border and
             // Image; sharing one instance across cells would reparent a single view.
@@ -27,7 +27,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                         {
                             WidthRequest = 450,
                             Aspect = Aspect.AspectFill,
-                            HeightRequest = (double)new OnIdiom<double>
+                            HeightRequest = new OnIdiom<double>
                             {
                                 // OnIdiom is resolved when the cell is built; idioms other than
                                 // Phone and Tablet fall back to zero height.

@@ -103,7 +103,7 @@ namespace LorreLio.Views.MenuPages.Property.Reports
                 IsVerticalSwipeEnabled = false,
                 IsCyclical = false,
                 IsHorizontalOrientation = true,
-                ItemTemplate = LoadDataTemplate1()
+                ItemTemplate = CreatePhotoTemplate()
             };
             photoCarousel.SetBinding(CardsView.ItemsSourceProperty, "PhotoUrls");
 

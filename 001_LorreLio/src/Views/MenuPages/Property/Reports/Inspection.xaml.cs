@@ -108,15 +108,15 @@ namespace LorreLio.Views.MenuPages.Property.Reports
         {
             if (sender is SwipeGestureGrid)
             {
-                var parent = sender as SwipeGestureGrid;
+                var grid = sender as SwipeGestureGrid;
                 // The swiped grid sits two levels below the element whose BindingContext is the
                 // item. That item is what the command marks as all good.
-                if (parent.Parent != null && parent.Parent.Parent != null && parent.Parent.Parent.BindingContext != null)
+                if (grid.Parent != null && grid.Parent.Parent != null && grid.Parent.Parent.BindingContext != null)
                 {
                     var vm = ViewModelLocator.InspectionViewModel;
                     if (vm != null && vm.ShowAllGoodCommand.CanExecute(null))
                     {
-                        vm.ShowAllGoodCommand.Execute(parent.Parent.Parent.BindingContext);
+                        vm.ShowAllGoodCommand.Execute(grid.Parent.Parent.BindingContext);
                     }
                 }
             }
@@ -129,15 +129,15 @@ namespace LorreLio.Views.MenuPages.Property.Reports
 
         async void GridTemplate_Tapped(object sender, EventArgs e)
         {
-            var parent = sender as SwipeGestureGrid;
-            if (parent != null)
+            var grid = sender as SwipeGestureGrid;
+            if (grid != null)
             {
                 // A non-zero TranslationX means the row is still slid sideways. A tap animates it
                 // back to its resting place.
-                if (parent.TranslationX != 0)
+                if (grid.TranslationX != 0)
                 {
                     await Task.Delay(100);
-                    await parent.TranslateTo(0, 0, 100, Easing.SinIn);
+                    await grid.TranslateTo(0, 0, 100, Easing.SinIn);
                 }
             }
         }
