@@ -115,37 +115,33 @@ namespace LorreLio.Models
 
         #region Properties for an icon indicating that a note exists for the particular type of check in report
 
-        /// <summary>
-        /// Field names differ from their property names, so keep each field and its property
-        /// together when renaming.
-        /// </summary>
         [JsonIgnore]
-        private ImageSource _checkInImageCheckInImagePhotoImage;
+        private ImageSource _checkInImagePhotoImage;
 
         [JsonIgnore, Ignore]
         public ImageSource CheckInImagePhotoImage
         {
-            get { return _checkInImageCheckInImagePhotoImage; }
-            set { SetObservableProperty(ref _checkInImageCheckInImagePhotoImage, value); }
+            get { return _checkInImagePhotoImage; }
+            set { SetObservableProperty(ref _checkInImagePhotoImage, value); }
         }
         [JsonIgnore]
-        private ImageSource _checkInImageCheckInImageNotesImage;
+        private ImageSource _checkInImageNotesImage;
 
         [JsonIgnore, Ignore]
         public ImageSource CheckInImageNotesImage
         {
-            get { return _checkInImageCheckInImageNotesImage; }
-            set { SetObservableProperty(ref _checkInImageCheckInImageNotesImage, value); }
+            get { return _checkInImageNotesImage; }
+            set { SetObservableProperty(ref _checkInImageNotesImage, value); }
         }
 
         [JsonIgnore]
-        private ImageSource _checkInImageCheckInImageConditionImage;
+        private ImageSource _checkInImageConditionImage;
 
         [JsonIgnore, Ignore]
         public ImageSource CheckInImageConditionImage
         {
-            get { return _checkInImageCheckInImageConditionImage; }
-            set { SetObservableProperty(ref _checkInImageCheckInImageConditionImage, value); }
+            get { return _checkInImageConditionImage; }
+            set { SetObservableProperty(ref _checkInImageConditionImage, value); }
         }
 
         [JsonIgnore]

@@ -147,10 +147,10 @@ namespace LorreLio.ViewModels
                 }
                 App.Dialogs.HideLoading();
             }
-            var reportVM = ViewModelLocator.CreateReportViewModel;
+            _ = ViewModelLocator.CreateReportViewModel;
             // The reports list publishes every finished report and runs the wear-and-tear flow, so it
             // must exist to hear the hand-off.
-            var reportsVM = ViewModelLocator.ReportsViewModel;
+            _ = ViewModelLocator.ReportsViewModel;
             // Sent even when prop is still null after the wait.
             MessagingCenter.Send(this, Messages.PropertyUpdated, prop);
             switch (view.AppointmentType)

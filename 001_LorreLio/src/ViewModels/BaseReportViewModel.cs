@@ -542,7 +542,7 @@ namespace LorreLio.ViewModels
                 SaveSubHeaderButtonVisible = true;
             }
 
-            ViewRoomAsync(room);
+            LoadRoomItems(room);
 
             Step1Visible = false;
             Step2Visible = true;
@@ -576,7 +576,7 @@ namespace LorreLio.ViewModels
 
             SaveSubHeaderButtonVisible = false;
             ViewModelLocator.HomePage.IsGestureEnabled = false;
-            ViewRoomAsync(room);
+            LoadRoomItems(room);
 
             Step1Visible = false;
             Step2Visible = false;
@@ -595,7 +595,7 @@ namespace LorreLio.ViewModels
         }
 
         //When given a room load all items within room
-        public void ViewRoomAsync(PropertyRooms room)
+        public void LoadRoomItems(PropertyRooms room)
         {
             //For each image option perform the same process
             //Get the previous inspection version of the item and set that image
@@ -727,24 +727,24 @@ namespace LorreLio.ViewModels
                     // a room shows what has been entered so far.
                     if (ThisReportInventoryStates != null)
                     {
-                        var photosForItem = ThisReportInventoryStates.Where(c => c.InventoryId ==
+                        var savedState = ThisReportInventoryStates.Where(c => c.InventoryId ==
                                                                                 inv.PropertyInventoryId && c.RoomId == inv.PropertyRoomId).FirstOrDefault();
-                        if (photosForItem != null)
+                        if (savedState != null)
                         {
 
                             SaveButtonVisible = true;
                             SaveText = "DONE";
 
-                            AddInv.NotesImage = string.IsNullOrWhiteSpace(photosForItem.Notes) ? DefaultNotes : HasNotes;
-                            AddInv.PhotoImage = photosForItem.PhotoUrls != null && photosForItem.PhotoUrls.Count > 0 ? HasPhoto : DefaultPhoto;
+                            AddInv.NotesImage = string.IsNullOrWhiteSpace(savedState.Notes) ? DefaultNotes : HasNotes;
+                            AddInv.PhotoImage = savedState.PhotoUrls != null && savedState.PhotoUrls.Count > 0 ? HasPhoto : DefaultPhoto;
 
                             if (AddInv.Group == "Utility")
                             {
-                                AddInv.ReportGroupSpecificText = photosForItem.Notes;
+                                AddInv.ReportGroupSpecificText = savedState.Notes;
                             }
                             if (AddInv.Group == "Key")
                             {
-                                AddInv.ReportGroupSpecificText = photosForItem.Notes;
+                                AddInv.ReportGroupSpecificText = savedState.Notes;
                             }
                             // Compliance items show present or absent as good or bad rather than a
                             // condition rating, and they carry their expiry date from the saved
@@ -756,11 +756,11 @@ namespace LorreLio.ViewModels
                                 else
                                     AddInv.ConditionImage = BadCondition;
 
-                                AddInv.ExpiryDate = photosForItem.ExpiryDate;
+                                AddInv.ExpiryDate = savedState.ExpiryDate;
                             }
                             else
                             {
-                                switch (photosForItem.Condition?.ToLower())
+                                switch (savedState.Condition?.ToLower())
                                 {
                                     case "missing":
                                         AddInv.ConditionImage = ConditionMissingImage;
@@ -860,8 +860,8 @@ namespace LorreLio.ViewModels
             // data.
             if (Step1Visible)
             {
-                var save = await App.Dialogs.ConfirmAsync("Do you wish to save and resume this report later?", "Save for later?", "Discard", "Save");
-                if (!save)
+                var discard = await App.Dialogs.ConfirmAsync("Do you wish to save and resume this report later?", "Save for later?", "Discard", "Save");
+                if (!discard)
                 {
                     ExitReport();
                     MessagingCenter.Send(this, Messages.UpdateReports);
@@ -1166,32 +1166,32 @@ namespace LorreLio.ViewModels
 
             if (ThisReportInventoryStates != null)
             {
-                var photosForItem = ThisReportInventoryStates.Where(c => c.InventoryId ==
+                var savedState = ThisReportInventoryStates.Where(c => c.InventoryId ==
                                     ThisInventory.UUID && c.RoomId == ThisRoom.UUID).FirstOrDefault();
 
-                if (photosForItem != null)
+                if (savedState != null)
                 {
-                    ExpiryDate = photosForItem.ExpiryDate;
-                    Notes = photosForItem.Notes;
-                    Supplier = photosForItem.Supplier;
+                    ExpiryDate = savedState.ExpiryDate;
+                    Notes = savedState.Notes;
+                    Supplier = savedState.Supplier;
                     // Order matters here. PresentClick forces Condition to GOOD or BAD, and
                     // ConditionClick then replaces it with the saved condition. A null saved
                     // condition returns early and leaves PresentClick's value in place.
-                    PresentClick(photosForItem.IsPresent ? "Yes" : "No");
-                    CleanlinessClick(photosForItem.Cleanliness);
-                    ConditionClick(photosForItem.Condition);
+                    PresentClick(savedState.IsPresent ? "Yes" : "No");
+                    CleanlinessClick(savedState.Cleanliness);
+                    ConditionClick(savedState.Condition);
                     if (PhotosView == null)
                     {
                         PhotosView = new StackLayout { Orientation = StackOrientation.Horizontal };
                         ThisInventory.InventoryImages = new List<PropertyReportItemConditionPhotos>();
                     }
                     OnPropertyChanged(nameof(PhotosView));
-                    if (photosForItem.PhotoUrls != null)
+                    if (savedState.PhotoUrls != null)
                     {
-                        foreach (var photos in photosForItem.PhotoUrls)
+                        foreach (var photo in savedState.PhotoUrls)
                         {
                             //Each time we show the screen we load from the PhotoUrls List
-                            var image = new Image { Source = ImageSource.FromStream(() => new MemoryStream(photos.PhotoBinary)) };
+                            var image = new Image { Source = ImageSource.FromStream(() => new MemoryStream(photo.PhotoBinary)) };
                             image.HeightRequest = 50;
 
 
@@ -1204,7 +1204,7 @@ namespace LorreLio.ViewModels
                                     {
                                         ((StackLayout)PhotosView).Children.Remove(image);
 
-                                        ThisInventory.InventoryImages.RemoveAll(i => i.PhotoUrl == photos.PhotoUrl);
+                                        ThisInventory.InventoryImages.RemoveAll(i => i.PhotoUrl == photo.PhotoUrl);
                                     }
                                 })
                             });
@@ -1214,19 +1214,19 @@ namespace LorreLio.ViewModels
 
                             ThisInventory.InventoryImages.Add(new PropertyReportItemConditionPhotos
                             {
-                                PhotoUrl = photos.PhotoUrl,
+                                PhotoUrl = photo.PhotoUrl,
                                 InventoryId = ThisInventory.UUID.Value,
-                                RoomId = photosForItem.RoomId
+                                RoomId = savedState.RoomId
                             });
 
                             Images.Add(new PropertyReportItemConditionPhotos
                             {
-                                UUID = photos.UUID ?? Guid.NewGuid(),
-                                PhotoBinary = photos.PhotoBinary,
+                                UUID = photo.UUID ?? Guid.NewGuid(),
+                                PhotoBinary = photo.PhotoBinary,
                                 InventoryId = ThisInventory.UUID.Value,
                                 ReportId = ThisReport.UUID.Value,
                                 ReportType = ReportType,
-                                RoomId = photosForItem.RoomId
+                                RoomId = savedState.RoomId
                             });
                             OnPropertyChanged(nameof(PhotosView));
                         }
@@ -1914,9 +1914,9 @@ namespace LorreLio.ViewModels
 
             // Completion requires a non-empty signature and a chosen contact. CheckSignature hides
             // the loading dialog and alerts when either is missing.
-            var imageSig = await CheckSignature();
+            var signatureValid = await CheckSignature();
 
-            if (!imageSig)
+            if (!signatureValid)
             {
                 App.Dialogs.HideLoading();
                 return;

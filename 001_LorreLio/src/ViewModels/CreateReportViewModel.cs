@@ -348,10 +348,10 @@ namespace LorreLio.ViewModels
         /// </summary>
         private void DeleteDraft(PropertyReport report)
         {
-            var states = ViewModelLocator.Resolve<IReportInventoryConditionRepository>();
-            foreach (var s in states.List().Where(s => s.ReportId == report.UUID).ToList())
+            var conditionRepo = ViewModelLocator.Resolve<IReportInventoryConditionRepository>();
+            foreach (var s in conditionRepo.List().Where(s => s.ReportId == report.UUID).ToList())
             {
-                states.Delete(s.UUID.Value);
+                conditionRepo.Delete(s.UUID.Value);
             }
             RepRepo.Delete(report.UUID.Value);
         }

@@ -30,7 +30,7 @@ namespace LorreLio.ViewModels
 	    private ISyncService Sync { get; set; }
         private IPropertyAutoSyncRepository PropertyAutoSyncRepository { get; set; }
         private IRestrictedAccessFlagsRepository RestrictedAccessFlagsRepository { get; set; }
-        public IUserService user { get; set; }
+        public IUserService UsrSvc { get; set; }
 	    public IAppointmentService AppointmentService { get; private set; }
 
         public List<PropertySummaryViewModel> UnfilteredItems { get; set; }
@@ -77,14 +77,14 @@ namespace LorreLio.ViewModels
                     // when the upload reported errors.
                     if (string.IsNullOrEmpty(results.Errors) && results.Success|| results.NumberOfLocalProperties==0)
                     {
-                        var syncSummaries = await Sync.GetSummariesFromAPI();
+                        await Sync.GetSummariesFromAPI();
 
                         if (NetworkHelpers.IsInternetConnection("You are currently offline."))
                         {
                             // User details and appointments are fetched only when online. The list
                             // rebuild below runs either way.
-                            App.User = await user.GetUserSummaryViewModel();
-                            App.MaxProperties = (await user.HasHitSubscriptionLimitViewModel()).MaxProperties;
+                            App.User = await UsrSvc.GetUserSummaryViewModel();
+                            App.MaxProperties = (await UsrSvc.HasHitSubscriptionLimitViewModel()).MaxProperties;
                             if (!string.IsNullOrWhiteSpace(App.User.PhotoUrl))
                             {
                                 await ImageService.SaveIfNotOnDisk(App.User.PhotoUrl);
@@ -561,7 +561,7 @@ namespace LorreLio.ViewModels
 			Sync = _sync;
 			PropertyAutoSyncRepository = _propertyAutoSyncRepository;
 			RestrictedAccessFlagsRepository = _restrictedAccessFlagsRepository;
-			user = _user;
+			UsrSvc = _user;
 	        AppointmentService = _appointmentService;
 			Items = new ObservableList<PropertySummaryViewModel>();
 			// Starts as an empty copy. GetDataLocal and GetData replace it.

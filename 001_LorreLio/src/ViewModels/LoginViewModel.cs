@@ -265,9 +265,9 @@ namespace LorreLio.ViewModels
             {
 
                 App.Dialogs.ShowLoading("Signing in...");
-                var tryingToGetToken = await LoginSrvc.LoginAsync(Email, Password);
+                var loggedIn = await LoginSrvc.LoginAsync(Email, Password);
 
-                if (tryingToGetToken)
+                if (loggedIn)
                 {
                     App.Dialogs.HideLoading();
                     await Navi.PopModal();

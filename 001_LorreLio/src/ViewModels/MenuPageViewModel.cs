@@ -31,7 +31,7 @@ namespace LorreLio.ViewModels
         IAppNavigation Navi { get; set; }
         IPageFactory PageFac { get; set; }
         ISyncService Sync { get; set; }
-        public IUserService user { get; set; }
+        public IUserService UsrSvc { get; set; }
         public IAppointmentService AppointmentService { get; set; }
 
         MenuItem NewTrips { get; set; }
@@ -42,7 +42,7 @@ namespace LorreLio.ViewModels
             Navi = _navi;
             PageFac = _page;
             Sync = _sync;
-            user = _user;
+            UsrSvc = _user;
             AppointmentService = _appointmentService;
             RegisterMessaging();
 
@@ -123,7 +123,7 @@ namespace LorreLio.ViewModels
                 // PropertySynced is still sent either way.
                 if (NetworkHelpers.IsInternetConnection())
                 {
-                    App.User = await user.GetUserSummaryViewModel();
+                    App.User = await UsrSvc.GetUserSummaryViewModel();
 
                     if (!string.IsNullOrWhiteSpace(App.User.PhotoUrl))
                         await ImageService.SaveIfNotOnDisk(App.User.PhotoUrl);

@@ -101,7 +101,7 @@ namespace LorreLio.ViewModels
             {
                 // Constructors cannot await, so the load runs unobserved. Properties fill in and
                 // raise change notifications when it finishes.
-                var data = GetData(true);
+                _ = GetData(true);
             }
         }
 
@@ -133,7 +133,7 @@ namespace LorreLio.ViewModels
         {
             if (App.User == null)
             {
-                var result = await Sync.GetSummariesFromAPI(localOnly);
+                await Sync.GetSummariesFromAPI(localOnly);
             }
             // Checked again rather than using an else branch, because the sync above can set
             // App.User.

@@ -48,7 +48,7 @@ namespace LorreLio.ViewModels
         #region Constructor
         public RoomsViewModel(IAppNavigation _app,
                                            IPageFactory _page,
-                                           IPropertyService _prop, IRoomRepository _propertyRoomRepository, IPropertyRepository _propSvc, IRoomInventoryRepository _propertyInventoryRepository)
+                                           IPropertyService _prop, IRoomRepository _propertyRoomRepository, IPropertyRepository _propSvc, IRoomInventoryRepository _roomInventoryRepository)
         {
             this.Navi = _app;
             this.PageFac = _page;
@@ -56,7 +56,7 @@ namespace LorreLio.ViewModels
             this.PropRepo = _propSvc;
 
             this.PropertyRoomRepository = _propertyRoomRepository;
-            this.RoomInventoryRepository = _propertyInventoryRepository;
+            this.RoomInventoryRepository = _roomInventoryRepository;
 
             this.SaveSubHeaderButtonVisible = true;
             this.SubHeaderTitle = "Rooms & Spaces";

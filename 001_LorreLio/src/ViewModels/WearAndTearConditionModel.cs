@@ -37,13 +37,13 @@ namespace LorreLio.ViewModels
         }
 
         /// <summary>
-        /// IsChange holds an image, not a flag, so the view shows the change state as a picture.
+        /// The change state shown as a picture.
         /// </summary>
-        ImageSource _IsChange;
-        public ImageSource IsChange
+        ImageSource _ChangeImage;
+        public ImageSource ChangeImage
         {
-            get { return _IsChange; }
-            set { SetObservableProperty(ref _IsChange, value); }
+            get { return _ChangeImage; }
+            set { SetObservableProperty(ref _ChangeImage, value); }
         }
         public Double Charge { get; set; }
         /// <summary>

@@ -81,7 +81,7 @@ namespace LorreLio.ViewModels
                                 Interfaces.IReportInventoryConditionRepository _repinvcond,
                                 Interfaces.IReportInventoryConditionPhotoRepository _repinvcondphoto,
                                 Interfaces.IReportWearAndTearRepository _repWearTearSvc,
-                                Interfaces.IContactRepository _icon,
+                                Interfaces.IContactRepository _icont,
                                 Interfaces.ISignatureRepositoryRepository _isig)
         {
             Navi = _app;
@@ -91,7 +91,7 @@ namespace LorreLio.ViewModels
             RepInvCondSvc = _repinvcond;
             RepInvContPhotoSvc = _repinvcondphoto;
             RepWearTearSvc = _repWearTearSvc;
-            ContRepo = _icon;
+            ContRepo = _icont;
             SigRepo = _isig;
             BackButtonVisible = true;
             MenuButtonVisible = false;
@@ -184,24 +184,24 @@ namespace LorreLio.ViewModels
 
             // A reference report passed in by the sender takes priority. Otherwise the latest
             // check-in for the property is used, with the type matched case-insensitively.
-            PropertyReport CheckInReports = ReferenceReport != null ? RepSvc.ListArchived().FirstOrDefault(x => x.UUID == ReferenceReport.UUID) :
+            PropertyReport checkInReport = ReferenceReport != null ? RepSvc.ListArchived().FirstOrDefault(x => x.UUID == ReferenceReport.UUID) :
                RepSvc.List().Where(c => c.ReportType.ToLower() == "checkin" && c.PropertyUUID == arg.UUID).OrderBy(c => c.Date).LastOrDefault();
 
-            var CheckOutReports = RepSvc.List().Where(c => c.PropertyUUID == arg.UUID).OrderBy(c => c.Date).LastOrDefault();
+            var lastReport = RepSvc.List().Where(c => c.PropertyUUID == arg.UUID).OrderBy(c => c.Date).LastOrDefault();
 
             // Assumes both a reference report and a latest report for the property exist; if
             // either lookup returns null this line throws before the inventory is built. When no
             // reference report was passed, the latest report by date can itself be the check-in,
             // so both sides may be the same report.
-            SubHeaderTitle = CheckInReports.ReportType + " (" + CheckInReports.Date.ToString("dd MMM yyyy") + ") - " + CheckOutReports.ReportType + " (" + CheckOutReports.Date.ToString("dd MMM yyyy") + ")";
+            SubHeaderTitle = checkInReport.ReportType + " (" + checkInReport.Date.ToString("dd MMM yyyy") + ") - " + lastReport.ReportType + " (" + lastReport.Date.ToString("dd MMM yyyy") + ")";
             var rooms = RoomSvc.List();
             Inventory = new List<WearAndTearConditionModel>();
 
             var conditions = RepInvCondSvc.List();
-            CheckInReports.Inventory = conditions.Where(c => c.ReportId == CheckInReports.UUID).ToList();
-            CheckOutReports.Inventory = conditions.Where(c => c.ReportId == CheckOutReports.UUID).ToList();
+            checkInReport.Inventory = conditions.Where(c => c.ReportId == checkInReport.UUID).ToList();
+            lastReport.Inventory = conditions.Where(c => c.ReportId == lastReport.UUID).ToList();
 
-            foreach (var inv in CheckInReports.Inventory)
+            foreach (var inv in checkInReport.Inventory)
             {
                 var rm = rooms.FirstOrDefault(c => c.UUID == inv.RoomId);
                 // Rooms of type Utility are skipped entirely. The room lookup assumes every
@@ -212,81 +212,81 @@ namespace LorreLio.ViewModels
                     // Assumes every condition's InventoryId exists in App.AllInventory; a missing
                     // item throws when its name is read.
                     var item = App.AllInventory.FirstOrDefault(c => c.UUID == inv.InventoryId);
-                    var getItem = new WearAndTearConditionModel(inv);
-                    getItem.RoomName = rm.Title;
-                    getItem.InventoryName = item.Name;
-                    getItem.Group = item.Group;
-                    getItem.ChangeFrom = inv.Condition;
+                    var row = new WearAndTearConditionModel(inv);
+                    row.RoomName = rm.Title;
+                    row.InventoryName = item.Name;
+                    row.Group = item.Group;
+                    row.ChangeFrom = inv.Condition;
                     switch (inv.Condition?.ToLower())
                     {
                         case "good":
-                            getItem.ConditionSourceFrom = ImageSource.FromFile("ConditionGood.png");
+                            row.ConditionSourceFrom = ImageSource.FromFile("ConditionGood.png");
                             break;
                         case "bad":
-                            getItem.ConditionSourceFrom = ImageSource.FromFile("ConditionBad.png");
+                            row.ConditionSourceFrom = ImageSource.FromFile("ConditionBad.png");
                             break;
                         case "ok":
-                            getItem.ConditionSourceFrom = ImageSource.FromFile("ConditionOk.png");
+                            row.ConditionSourceFrom = ImageSource.FromFile("ConditionOk.png");
                             break;
                         default:
-                            getItem.ConditionSourceFrom = ImageSource.FromFile("ConditionDefault.png");
+                            row.ConditionSourceFrom = ImageSource.FromFile("ConditionDefault.png");
                             break;
                     }
                     // A check-out line matches only when both inventory and room ids agree, so the
                     // same item in two rooms is compared per room. Only the first match is used.
-                    var checkout = CheckOutReports.Inventory.Where(c => c.InventoryId == inv.InventoryId && c.RoomId == inv.RoomId).FirstOrDefault();
+                    var checkout = lastReport.Inventory.Where(c => c.InventoryId == inv.InventoryId && c.RoomId == inv.RoomId).FirstOrDefault();
 
                     if (checkout == null)
                     {
-                        getItem.ChangeTo = "No Check Out";
-                        getItem.ConditionSourceTo = ImageSource.FromFile("ConditionDefault.png");
+                        row.ChangeTo = "No Check Out";
+                        row.ConditionSourceTo = ImageSource.FromFile("ConditionDefault.png");
 
                         if (item.Group == "Key")
                         {
-                            getItem.ChangeTo = "-";
+                            row.ChangeTo = "-";
 
                         }
                         if (item.Group == "Utility")
                         {
-                            getItem.ChangeTo = "-";
+                            row.ChangeTo = "-";
                         }
                     }
                     else
                     {
-                        getItem.ChangeTo = checkout.Condition;
+                        row.ChangeTo = checkout.Condition;
                         if (item.Group == "Key")
                         {
                             // For keys the notes replace the condition text on both sides, with
                             // "-" when blank, so the saved ChangeFrom and ChangeTo for a key
                             // compare notes, not conditions.
-                            getItem.ChangeTo = string.IsNullOrWhiteSpace(checkout.Notes) ? "-" : checkout.Notes;
-                            getItem.ChangeFrom = string.IsNullOrWhiteSpace(inv.Notes) ? "-" : inv.Notes;
+                            row.ChangeTo = string.IsNullOrWhiteSpace(checkout.Notes) ? "-" : checkout.Notes;
+                            row.ChangeFrom = string.IsNullOrWhiteSpace(inv.Notes) ? "-" : inv.Notes;
                         }
                         switch (checkout.Condition?.ToLower())
                         {
                             case "good":
-                                getItem.ConditionSourceTo = ImageSource.FromFile("ConditionGood.png");
+                                row.ConditionSourceTo = ImageSource.FromFile("ConditionGood.png");
                                 break;
                             case "bad":
-                                getItem.ConditionSourceTo = ImageSource.FromFile("ConditionBad.png");
+                                row.ConditionSourceTo = ImageSource.FromFile("ConditionBad.png");
                                 break;
                             case "ok":
-                                getItem.ConditionSourceTo = ImageSource.FromFile("ConditionOk.png");
+                                row.ConditionSourceTo = ImageSource.FromFile("ConditionOk.png");
 
                                 break;
                             default:
-                                getItem.ConditionSourceTo = ImageSource.FromFile("ConditionDefault.png");
+                                row.ConditionSourceTo = ImageSource.FromFile("ConditionDefault.png");
                                 break;
                         }
                         // The change icon shows the check-out condition when it differs from
                         // check-in, otherwise the good icon. The comparison is case-sensitive,
                         // while the icon switches compare lower-cased text.
                         if (checkout.Condition != inv.Condition)
-                            getItem.IsChange = getItem.ConditionSourceTo;
+                            row.ChangeImage = row.ConditionSourceTo;
                         else
-                            getItem.IsChange = ImageSource.FromFile("ConditionGood.png");
+                            row.ChangeImage = ImageSource.FromFile("ConditionGood.png");
                     }
-                    getItem.ThisCondition = inv;
+                    row.ThisCondition = inv;
                     if (checkout != null)
                     {
                         // Unchanged items are dropped from the list, except keys, which are always
@@ -295,7 +295,7 @@ namespace LorreLio.ViewModels
                         if (inv.Condition == checkout?.Condition && !(item.Group == "Key"))
                             continue;
                     }
-                    Inventory.Add(getItem);
+                    Inventory.Add(row);
                 }
             }
             Contacts = (ThisProperty.Contacts.Select(c => c.Name)).ToList();
@@ -377,19 +377,19 @@ namespace LorreLio.ViewModels
                     // An extra line with empty room and inventory ids carries the whole-report
                     // cleaning charge, additional charge and comments, with isChargeOn as its
                     // HasCharge flag.
-                    var thisCWearTearLine = new PropertyReportWearAndTear();
-                    thisCWearTearLine.ReportId = ThisReport.UUID.Value;
-                    thisCWearTearLine.InventoryId = Guid.Empty;
-                    thisCWearTearLine.RoomId = Guid.Empty;
-                    thisCWearTearLine.ChangeFrom = "Ok";
-                    thisCWearTearLine.ChangeTo = "Ok";
-                    thisCWearTearLine.HasCharge = isChargeOn;
-                    thisCWearTearLine.Charge = CleaningCharge;
-                    thisCWearTearLine.AdditionalCharge = AdditionalCharge;
-                    thisCWearTearLine.AdditionalComments = AdditionalComments;
-                    thisCWearTearLine.UUID = Guid.NewGuid();
-                    ThisReport.WearAndTear.Add(thisCWearTearLine);
-                    RepWearTearSvc.Insert(thisCWearTearLine);
+                    var chargesLine = new PropertyReportWearAndTear();
+                    chargesLine.ReportId = ThisReport.UUID.Value;
+                    chargesLine.InventoryId = Guid.Empty;
+                    chargesLine.RoomId = Guid.Empty;
+                    chargesLine.ChangeFrom = "Ok";
+                    chargesLine.ChangeTo = "Ok";
+                    chargesLine.HasCharge = isChargeOn;
+                    chargesLine.Charge = CleaningCharge;
+                    chargesLine.AdditionalCharge = AdditionalCharge;
+                    chargesLine.AdditionalComments = AdditionalComments;
+                    chargesLine.UUID = Guid.NewGuid();
+                    ThisReport.WearAndTear.Add(chargesLine);
+                    RepWearTearSvc.Insert(chargesLine);
 
                     App.Dialogs.HideLoading();
                     // The page is popped before the created message and the sync push are sent, so

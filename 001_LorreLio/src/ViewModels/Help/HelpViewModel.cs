@@ -99,10 +99,9 @@ namespace LorreLio.ViewModels.Help
                 if(IncludeDatabase)
                 {
 
-                    var path = App.DBService.GetDatabaseFile();
-                    // The value from GetDatabaseFile is put into the byte-array field and
-                    // serialised as base64 in the JSON body.
-                    newIssue.FileAttachment = path;
+                    // The database file's bytes are put into the byte-array field and serialised
+                    // as base64 in the JSON body.
+                    newIssue.FileAttachment = App.DBService.GetDatabaseFile();
                 }
                 newIssue.UserName = App.User.Email;
                 var json = JsonConvert.SerializeObject(newIssue);

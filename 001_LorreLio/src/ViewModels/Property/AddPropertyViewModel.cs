@@ -45,22 +45,22 @@ namespace LorreLio.ViewModels.Property
             }
         }
 
-        public ICommand SearchCommand => new Command(SearchAddressAsync);
+        public ICommand SearchCommand => new Command(SearchAddress);
 
         public ICommand SelectedAddressCommand => new Command((parameter) =>
         {
-            var position = parameter as AddressList;
-            if (position != null)
+            var address = parameter as AddressList;
+            if (address != null)
             {
                 // Only an entry of type "Address" is a final address; any other type is a
                 // container whose Id is used to fetch its child entries.
-                if (position.Type == "Address")
+                if (address.Type == "Address")
                 {
-                    SetAddress(position.FirstLine);
+                    SetAddress(address.FirstLine);
                 }
                 else
                 {
-                    GetMoreAddresses(position.Id);
+                    GetMoreAddresses(address.Id);
                 }
             }
         });
@@ -809,7 +809,7 @@ namespace LorreLio.ViewModels.Property
 
         }
 
-        private void SearchAddressAsync(object obj)
+        private void SearchAddress(object obj)
         {
         }
 

@@ -137,8 +137,8 @@ namespace LorreLio.ViewModels.Property
              {
                  // The argument is expected to be the Picker itself. Any other object, or a picker
                  // with nothing selected, gives a null room type passed on to SetDefaultItems.
-                 var selectedItem = arg as Picker;
-                 var roomType = selectedItem?.SelectedItem?.ToString();
+                 var picker = arg as Picker;
+                 var roomType = picker?.SelectedItem?.ToString();
                  SetDefaultItems(roomType);
              });
         }

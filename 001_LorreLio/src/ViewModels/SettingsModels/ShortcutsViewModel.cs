@@ -110,7 +110,7 @@ namespace LorreLio.ViewModels.SettingsModels
             // here before anything is saved, so the text field must be bound and filled before the
             // add command runs.
             var sc = new Shortcut() { Tag = this.ShortcutTag, Text = ShortcutText.Trim() };
-            int items = await settingsService.AddShortcut(sc);
+            await settingsService.AddShortcut(sc);
             await UpdateList();
             return;
             
@@ -123,9 +123,8 @@ namespace LorreLio.ViewModels.SettingsModels
         /// <param name="shortcut">Shortcut.</param>
         private async Task RemoveShortcut(Shortcut shortcut)
         {
-            // The local removal is not awaited, so SyncShortcuts may start before it completes.
             settingsService.RemoveShortcut(shortcut);
-            var result = await settingsService.SyncShortcuts(); //sync shortcuts
+            await settingsService.SyncShortcuts(); //sync shortcuts
             await UpdateList();
             return;
         }
@@ -134,7 +133,7 @@ namespace LorreLio.ViewModels.SettingsModels
         {
             // The remote fetch runs first so that GetShortcuts reads the list after the server
             // refresh; its result itself is not used.
-            var result = await settingsService.GetRemoteShortcuts();
+            await settingsService.GetRemoteShortcuts();
             var shortcutList = await settingsService.GetShortcuts();
             // A new collection replaces the old one instead of being edited in place, so the page
             // only sees it through the property-changed notice on the next line.

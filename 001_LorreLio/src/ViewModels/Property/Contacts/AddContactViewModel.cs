@@ -247,20 +247,20 @@ namespace LorreLio.ViewModels.Property.Contacts
 
         private async void PhotoClick(object obj)
         {
-            var imgPath = await ImageHelper.GetPhoto();
-            if (imgPath != null)
+            var photo = await ImageHelper.GetPhoto();
+            if (photo != null)
             {
-                PhotoBinary = imgPath.bytes;
+                PhotoBinary = photo.bytes;
                 if (obj.ToString() == "Property")
                 {
                     // The "Property" parameter takes the same path as any other value; obj must
                     // not be null or ToString throws.
-                    ContactImageSource = imgPath?.ImgSource ?? ContactImageSource;
+                    ContactImageSource = photo?.ImgSource ?? ContactImageSource;
                     OnPropertyChanged("ContactImageSource");
                 }
                 else
                 {
-                    ContactImageSource = imgPath?.ImgSource ?? ContactImageSource;
+                    ContactImageSource = photo?.ImgSource ?? ContactImageSource;
                     OnPropertyChanged("ContactImageSource");
                 }
             }

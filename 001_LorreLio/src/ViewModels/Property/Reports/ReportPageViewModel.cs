@@ -24,7 +24,7 @@ namespace LorreLio.ViewModels.Property.Reports
 
         public override ICommand BackCommand => new Command(Back);
 
-        public ICommand ExportPDF_Clicked => new Command(Export);
+        public ICommand ExportPdfCommand => new Command(Export);
 
         private IRestService Rest { get; set; }
 

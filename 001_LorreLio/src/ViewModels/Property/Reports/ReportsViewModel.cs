@@ -118,9 +118,9 @@ namespace LorreLio.ViewModels.Property.Reports
             }
         }
 
-        async void GoToItem(PropertyReport view)
+        async void GoToItem(PropertyReport report)
         {
-            switch (view.ReportType)
+            switch (report.ReportType)
             {
                 case "Inspection":
 
@@ -129,7 +129,7 @@ namespace LorreLio.ViewModels.Property.Reports
                     // The messages are sent as CreateReportViewModel, because the editors
                     // subscribe to that sender type and not to this class.
                     MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.Inspection, ThisProperty);
-                    MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.Inspection, view);
+                    MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.Inspection, report);
                     break;
 
                 // Wear-and-tear reports have no detail page from here.
@@ -140,7 +140,7 @@ namespace LorreLio.ViewModels.Property.Reports
                     await Navi.PushPage(PageFac.GetPage(LorreLio.Interfaces.Pages.CheckOut));
 
                     MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.CheckOut, ThisProperty);
-                    MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.CheckOut, view);
+                    MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.CheckOut, report);
                     break;
 
                 // Any type not listed, including null, opens the check-in page.
@@ -148,7 +148,7 @@ namespace LorreLio.ViewModels.Property.Reports
                     await Navi.PushPage(PageFac.GetPage(LorreLio.Interfaces.Pages.CheckIn));
 
                     MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.CheckIn, ThisProperty);
-                    MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.CheckIn, view);
+                    MessagingCenter.Send(ViewModelLocator.CreateReportViewModel, Messages.CheckIn, report);
                     break;
             }
         }
@@ -165,20 +165,20 @@ namespace LorreLio.ViewModels.Property.Reports
                 {
 					// This repeats the lookup GetData does, so the button starts the same
 					// appointment its label shows. It assumes one exists; with none,
-					// lastIncomplete is null and the next lines throw.
-					var lastIncomplete = Appointments.OrderBy(x => x.From).FirstOrDefault(x => x.PropUUID == ThisProperty?.UUID);
-					var viewModel = ViewModelLocator.CreateReportViewModel;
-                    var writeProp = App.YourProperties.FirstOrDefault(x => x.UUID == lastIncomplete.PropUUID);
+					// nextAppointment is null and the next lines throw.
+					var nextAppointment = Appointments.OrderBy(x => x.From).FirstOrDefault(x => x.PropUUID == ThisProperty?.UUID);
+					_ = ViewModelLocator.CreateReportViewModel;
+                    var appointmentProperty = App.YourProperties.FirstOrDefault(x => x.UUID == nextAppointment.PropUUID);
 
 
 
                     // The property is announced before the tab message, so the tab opens with the
                     // right property already set.
-                    MessagingCenter.Send(this, Messages.PropertyUpdated, writeProp);
+                    MessagingCenter.Send(this, Messages.PropertyUpdated, appointmentProperty);
 
 
                     // Only the four known types open a tab. Any other value does nothing.
-                    switch (lastIncomplete.AppointmentType)
+                    switch (nextAppointment.AppointmentType)
                     {
 						case "CheckIn":            
 							MessagingCenter.Send(this, Messages.SubNavTabClickedCheckin,true);
@@ -350,16 +350,16 @@ namespace LorreLio.ViewModels.Property.Reports
             {
                 // The earliest appointment by From for this property counts as the next one to
                 // start. Other properties' appointments are ignored.
-                var lastIncomplete = Appointments.OrderBy(x => x.From).FirstOrDefault(x => x.PropUUID == ThisProperty?.UUID);
+                var nextAppointment = Appointments.OrderBy(x => x.From).FirstOrDefault(x => x.PropUUID == ThisProperty?.UUID);
 
-                if (lastIncomplete != null)
+                if (nextAppointment != null)
                 {
                     // "\n" splits the button into two lines, e.g. "START\nCheck Out".
-                    AppointmentButtonText = string.Concat("START\n", ReportType(lastIncomplete.AppointmentType));
+                    AppointmentButtonText = string.Concat("START\n", ReportType(nextAppointment.AppointmentType));
 
                     AppointmentLabelText = new FormattedString();
-                    AppointmentLabelText.Spans.Add(new Span() { FontAttributes = FontAttributes.Bold, Text = string.Concat(ReportType(lastIncomplete.AppointmentType), " ", Environment.NewLine) });
-                    AppointmentLabelText.Spans.Add(new Span() { Text = lastIncomplete.From.ToString("dddd, dd MMMM yyyy HH:mm") ?? "" });
+                    AppointmentLabelText.Spans.Add(new Span() { FontAttributes = FontAttributes.Bold, Text = string.Concat(ReportType(nextAppointment.AppointmentType), " ", Environment.NewLine) });
+                    AppointmentLabelText.Spans.Add(new Span() { Text = nextAppointment.From.ToString("dddd, dd MMMM yyyy HH:mm") ?? "" });
                 }
             }
 
@@ -407,12 +407,12 @@ namespace LorreLio.ViewModels.Property.Reports
                 // The label is "Type (dd MMM yyyy HH:mm:ss)", so the date starts after "(" and is
                 // exactly 20 characters, e.g. "CheckOut (05 Mar 2021 14:30:00)" gives "05 Mar 2021
                 // 14:30:00". Changing the format above breaks this parse.
-                var exactReport = DateTime.Parse(result.Substring(result.IndexOf("(") + 1, 20));
+                var referenceDate = DateTime.Parse(result.Substring(result.IndexOf("(") + 1, 20));
 
                 // The label drops milliseconds, so each date is truncated to whole seconds before
                 // comparing. Two reports in the same second both match and the first in Items
                 // wins; none matching leaves report null.
-                var report = Items.FirstOrDefault(x => (new DateTime(x.Date.Year, x.Date.Month, x.Date.Day, x.Date.Hour, x.Date.Minute, x.Date.Second) - exactReport).TotalSeconds == 0);
+                var report = Items.FirstOrDefault(x => (new DateTime(x.Date.Year, x.Date.Month, x.Date.Day, x.Date.Hour, x.Date.Minute, x.Date.Second) - referenceDate).TotalSeconds == 0);
 
                 await Navi.PushPage(PageFac.GetPage(Pages.WearAndTear));
 
@@ -447,7 +447,7 @@ namespace LorreLio.ViewModels.Property.Reports
                 case "Download PDF":
                     if (IsInternetConnection())
                     {
-                        var viewModel = ViewModelLocator.ReportPageViewModel;
+                        _ = ViewModelLocator.ReportPageViewModel;
 
                         MessagingCenter.Send(this, Messages.DownloadPDF, report);
                     }
