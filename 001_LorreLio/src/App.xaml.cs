@@ -125,16 +125,16 @@ namespace LorreLio
 			// Has token or expired?
 			if (string.IsNullOrWhiteSpace(token) || string.IsNullOrEmpty(expires) || DateTime.Parse(expires) < DateTime.UtcNow)
 			{
-				await (_container.Resolve<IAppNavigation>() as AppNavigation).PushLoginModal();
+				await _container.Resolve<IAppNavigation>().PushLoginModal();
 			}
 			else
 			{
 				// Logs in again with the stored credentials, if that fails, pushes to login page
-                if ( ! await (Autofac.ResolutionExtensions.Resolve<ILoginService>( _container as ILifetimeScope ) as LoginService).LoginAsync(Settings.UserName, Settings.Password))
+                if ( ! await _container.Resolve<ILoginService>().LoginAsync(Settings.UserName, Settings.Password))
 				{
 					//Prompt user on connectivity
 					await Dialogs.AlertAsync("We could not log you in at this time. Please check your connectivity and try again.");
-					await (_container.Resolve<IAppNavigation>() as AppNavigation).PushLoginModal();
+					await _container.Resolve<IAppNavigation>().PushLoginModal();
 				}
 			}
 		}

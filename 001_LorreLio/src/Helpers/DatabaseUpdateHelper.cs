@@ -35,7 +35,7 @@ namespace LorreLio.Helpers
             }
             else
             {
-                var number = int.Parse(upgrade);
+                int.Parse(upgrade);
             }
         }
     }

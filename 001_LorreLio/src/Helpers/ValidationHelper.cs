@@ -27,10 +27,10 @@ namespace LorreLio.Helpers
         public static bool ValidDrivingLicense(string license)
         {
             var digit = new Regex("^[0-9]+$");
-            var uppercase = new Regex("^[a-zA-Z]+$");
+            var letters = new Regex("^[a-zA-Z]+$");
             var licNumber = new Regex(@"\w{16}\b");
 
-            return licNumber.IsMatch(license) && uppercase.IsMatch(license.Substring(0, 5)) && uppercase.IsMatch(license.Substring(11, 2)) && digit.IsMatch(license.Substring(5, 6));
+            return licNumber.IsMatch(license) && letters.IsMatch(license.Substring(0, 5)) && letters.IsMatch(license.Substring(11, 2)) && digit.IsMatch(license.Substring(5, 6));
         }
     }
 }

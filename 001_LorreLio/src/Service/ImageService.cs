@@ -51,11 +51,11 @@ namespace LorreLio.Service
         /// The bytes are stored as a base64 string in Preferences, keyed by the file name or URL.
         /// Null data leaves any existing entry untouched.
         /// </summary>
-        public static void SaveToDisk(string imageFileName, byte[] imageAsBase64String)
+        public static void SaveToDisk(string imageFileName, byte[] imageBytes)
         {
-            if (imageAsBase64String != null)
+            if (imageBytes != null)
             {
-                Preferences.Set(imageFileName, Convert.ToBase64String(imageAsBase64String));
+                Preferences.Set(imageFileName, Convert.ToBase64String(imageBytes));
             }
         }
 

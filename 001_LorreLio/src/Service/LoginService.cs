@@ -112,8 +112,8 @@ namespace LorreLio.Service
                     Task appointmentsTask = AppointmentSvc.GetRemoteAppointments();
                     await Task.WhenAll(shortcutcsTask, propertiesTask, appointmentsTask);
 
-                    var has4Sub = (await UsrSvc.HasHitSubscriptionLimitViewModel()).MaxProperties;
-                    App.MaxProperties = has4Sub;
+                    var maxProperties = (await UsrSvc.HasHitSubscriptionLimitViewModel()).MaxProperties;
+                    App.MaxProperties = maxProperties;
                     MessagingCenter.Send(this, Messages.LoginCompleted, isNewUser);
                 }
                 else

@@ -129,9 +129,9 @@ namespace LorreLio.Service
 
             try
             {
-                var jsonResp = JsonConvert.SerializeObject(App.Shortcuts);
+                var shortcutsJson = JsonConvert.SerializeObject(App.Shortcuts);
 
-                return await Rest.PostClient<ShortcutsResult>("api/settings/SyncShortcuts", jsonResp);
+                return await Rest.PostClient<ShortcutsResult>("api/settings/SyncShortcuts", shortcutsJson);
             }
             catch (TaskCanceledException)
             {

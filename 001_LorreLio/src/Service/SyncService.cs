@@ -165,9 +165,9 @@ namespace LorreLio.Service
                         {
                             // PropUUID.Value and App.User.UUID.Value throw when either is null,
                             // and the outer catch then fails the whole refresh.
-                            var propertyAutoSyncRepo = this.PropertyAutoSyncRepository.GetByPropertyId(vm.PropUUID.Value, App.User.UUID.Value);
+                            var propertyAutoSync = this.PropertyAutoSyncRepository.GetByPropertyId(vm.PropUUID.Value, App.User.UUID.Value);
                             // A property with no stored autosync row defaults to off.
-                            vm.AutoSync = propertyAutoSyncRepo == null ? false : propertyAutoSyncRepo.AutoSync;
+                            vm.AutoSync = propertyAutoSync == null ? false : propertyAutoSync.AutoSync;
                             int percent = (int)((counter / c) * 10);
                             UpdateProgress("Connected to server   (Stage 1 of 10)", percent);
                             counter++;
@@ -721,11 +721,11 @@ namespace LorreLio.Service
                     {
                         //package up all the properties to sync
 
-                        var Url = await UsrSvc.GetUploadSAS();
+                        var sasUrl = await UsrSvc.GetUploadSAS();
 
                         //Update related settings
-                        var remoteShortcutsResponse = await SettingsSvc.GetRemoteShortcuts();
-                        var result = await UsrSvc.UpdateSettings(new ViewModels.SettingsModels.SettingsAPIModel() { UseShortCuts = App.User.ShortcutsEnabled });
+                        await SettingsSvc.GetRemoteShortcuts();
+                        await UsrSvc.UpdateSettings(new ViewModels.SettingsModels.SettingsAPIModel() { UseShortCuts = App.User.ShortcutsEnabled });
 
                         List<Property> properties = new List<Property>();
                         if (propertyId.HasValue)
@@ -768,7 +768,7 @@ namespace LorreLio.Service
                                     // Each binary is uploaded, saved on disk under its new URL,
                                     // cleared and written back right away, so a retry after a
                                     // failure does not upload the same data twice.
-                                    var url = await BlobStorageService.SaveBlockBlob(Url, cont.PhotoBinary);
+                                    var url = await BlobStorageService.SaveBlockBlob(sasUrl, cont.PhotoBinary);
                                     cont.PhotoUrl = url.Uri.AbsoluteUri;
                                     //update the associated path to the image
                                     ImageService.SaveToDisk(cont.PhotoUrl, cont.PhotoBinary);
@@ -801,7 +801,7 @@ namespace LorreLio.Service
                                     {
                                         if (pho.PhotoBinary != null)
                                         {
-                                            var url = await BlobStorageService.SaveBlockBlob(Url, pho.PhotoBinary);
+                                            var url = await BlobStorageService.SaveBlockBlob(sasUrl, pho.PhotoBinary);
                                             pho.PhotoUrl = url.Uri.AbsoluteUri;
                                             //update the associated path to the image
                                             ImageService.SaveToDisk(pho.PhotoUrl, pho.PhotoBinary);
@@ -822,7 +822,7 @@ namespace LorreLio.Service
                             {
                                 if (rep.SignatureImage != null)
                                 {
-                                    var url = await BlobStorageService.SaveBlockBlob(Url, rep.SignatureImage);
+                                    var url = await BlobStorageService.SaveBlockBlob(sasUrl, rep.SignatureImage);
                                     //update the associated path to the image
                                     rep.Signature = url.Uri.AbsoluteUri;
                                     ImageService.SaveToDisk(rep.Signature, rep.SignatureImage);
@@ -841,7 +841,7 @@ namespace LorreLio.Service
                                         // the rest of the property still uploads.
                                         try
                                         {
-                                            var url = await BlobStorageService.SaveBlockBlob(Url, s.SignatureImage);
+                                            var url = await BlobStorageService.SaveBlockBlob(sasUrl, s.SignatureImage);
                                             s.SignatureImagePhotoUrl = url.Uri.AbsoluteUri;
                                             //update the associated path to the image
                                             ImageService.SaveToDisk(s.SignatureImagePhotoUrl, s.SignatureImage);
@@ -866,7 +866,7 @@ namespace LorreLio.Service
                                     foreach (var photo in inventory.PhotoUrls)
                                         if (photo.PhotoBinary != null)
                                         {
-                                            var url = await BlobStorageService.SaveBlockBlob(Url, photo.PhotoBinary);
+                                            var url = await BlobStorageService.SaveBlockBlob(sasUrl, photo.PhotoBinary);
                                             photo.PhotoUrl = url.Uri.AbsoluteUri;
                                             //update the associated path to the image
                                             ImageService.SaveToDisk(photo.PhotoUrl, photo.PhotoBinary);
@@ -880,7 +880,7 @@ namespace LorreLio.Service
 
                             if (p.PhotoBinary != null)
                             {
-                                var url = await BlobStorageService.SaveBlockBlob(Url, p.PhotoBinary);
+                                var url = await BlobStorageService.SaveBlockBlob(sasUrl, p.PhotoBinary);
                                 p.ImageUrl = url.Uri.AbsoluteUri;
                                 //update the associated path to the image
                                 ImageService.SaveToDisk(p.ImageUrl, p.PhotoBinary);
@@ -905,7 +905,7 @@ namespace LorreLio.Service
                         await UsrSvc.AddInventoryItems();
 
                         //run archive
-                        PropertyResponse archiveResponse = await Prop.ArchiveProperties(archivedList);
+                        await Prop.ArchiveProperties(archivedList);
                         return propertyResponse;
                     }
                 }

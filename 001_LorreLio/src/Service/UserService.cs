@@ -80,8 +80,8 @@ namespace LorreLio.Service
             App.CustomInventoryAwaitingSync = Inventory.List().Where(i => i.Add).ToList();
             if (App.CustomInventoryAwaitingSync == null || !App.CustomInventoryAwaitingSync.Any())
                 return true;
-            var cii = JsonConvert.SerializeObject(App.CustomInventoryAwaitingSync);
-            var response = await Rest.PostClient<PropertyResponse>("api/property/addinventoryitems", cii);
+            var customItemsJson = JsonConvert.SerializeObject(App.CustomInventoryAwaitingSync);
+            var response = await Rest.PostClient<PropertyResponse>("api/property/addinventoryitems", customItemsJson);
 
             if (response.Success)
             {

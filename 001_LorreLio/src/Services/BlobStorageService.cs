@@ -21,8 +21,7 @@ namespace LorreLio.Services
             CloudBlobContainer blobContainer = new CloudBlobContainer(new Uri(sas));
             // A fresh GUID per call makes duplicate uploads of the same bytes land as separate
             // blobs rather than overwriting each other.
-            var tgt = Guid.NewGuid();
-            var fileName = tgt.ToString() + ".jpg";
+            var fileName = Guid.NewGuid().ToString() + ".jpg";
             CloudBlockBlob blockBlob = blobContainer.GetBlockBlobReference(fileName);
 
             await blockBlob.UploadFromByteArrayAsync(blob,0,blob.Length);
