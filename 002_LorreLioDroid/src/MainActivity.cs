@@ -91,7 +91,7 @@ namespace LorreLio.Droid
 
       
       // Forms.Context is this activity here; camera access is asked for after the UI is loaded.
-      if (ContextCompat.CheckSelfPermission((Activity)Forms.Context, Manifest.Permission.Camera) != Permission.Granted) {
+      if (ContextCompat.CheckSelfPermission(Forms.Context, Manifest.Permission.Camera) != Permission.Granted) {
         ActivityCompat.RequestPermissions((Activity)Forms.Context, new string[] { Manifest.Permission.Camera }, 0);
       }
     }
@@ -137,8 +137,7 @@ namespace LorreLio.Droid
     }
 
     int ConvertPixelsToDp( float pixelValue ) {
-      var dp = (int)( ( pixelValue ) / Resources.DisplayMetrics.Density );
-      return dp;
+      return (int)( pixelValue / Resources.DisplayMetrics.Density );
     }
 
     [Obsolete]
@@ -152,7 +151,6 @@ namespace LorreLio.Droid
     }
 
     private void HandleAndroidException( object sender, RaiseThrowableEventArgs e ) {
-      var message = e.Exception.StackTrace;
       // Marking the exception handled stops the process from terminating; the exception is
       // reported with its stack trace.
       e.Handled = true;

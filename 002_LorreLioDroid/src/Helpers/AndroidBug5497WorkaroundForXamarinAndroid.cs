@@ -62,7 +62,7 @@ namespace LorreLio.Droid.Helpers
 
             // Before API 21 the frame top is subtracted, and from API 21 on the bottom edge alone
             // is used as the height.
-            if ((int)Build.VERSION.SdkInt < 21)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 return (r.Bottom - r.Top);
             }

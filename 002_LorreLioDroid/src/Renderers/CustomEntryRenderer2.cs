@@ -8,9 +8,6 @@ namespace LorreLio.Droid.Renderers
 {
     using Android.Content;
     using Android.Views.InputMethods;
-    using LorreLio.Droid.Renderers;
-    using Xamarin.Forms;
-    using Xamarin.Forms.Platform.Android;
 
 
     public class CustomEntryRenderer2 : EntryRenderer

@@ -15,8 +15,7 @@ namespace LorreLio.Droid.Renderers
             {
                 // Gravity is centred horizontally only, with no vertical flag.
                 this.Control.Gravity = Android.Views.GravityFlags.CenterHorizontal;
-                // The ?. is extra here, because Control was already checked for null.
-                Control?.SetBackgroundColor(Android.Graphics.Color.Transparent);
+                Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
             }
         }
     }

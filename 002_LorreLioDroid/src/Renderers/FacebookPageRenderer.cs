@@ -60,8 +60,8 @@ namespace LorreLio.Droid.Renderers
                 }
             };
             auth.Title = "";
-            // .Result blocks the UI thread until the URL is ready, and uri is never used.
-            var uri = auth.GetInitialUrlAsync().Result;
+            // Wait blocks the UI thread until the URL is ready.
+            auth.GetInitialUrlAsync().Wait();
             var intent = auth.GetUI(activity);
             activity.StartActivity(intent);
         }

@@ -27,10 +27,9 @@ namespace LorreLio.Droid.Renderers
 
             // UpdateTextAlighnment replaces this gravity below.
             this.Control.Gravity = GravityFlags.CenterHorizontal;
-            var entryEx = Element;
-            UpdateBackground(entryEx);
-            UpdatePadding(entryEx);
-            UpdateTextAlighnment(entryEx);
+            UpdateBackground(Element);
+            UpdatePadding(Element);
+            UpdateTextAlighnment(Element);
         }
 
         protected override void Dispose(bool disposing)
@@ -47,7 +46,7 @@ namespace LorreLio.Droid.Renderers
             }
         }
 
-        private void UpdateBackground(Entry entryEx)
+        private void UpdateBackground(Entry entry)
         {
             if (_renderer != null)
             {
@@ -61,18 +60,18 @@ namespace LorreLio.Droid.Renderers
             Control.SetTextColor(global::Android.Graphics.Color.ParseColor("#5C5C5C"));
         }
 
-        private void UpdatePadding(Entry entryEx)
+        private void UpdatePadding(Entry entry)
         {
             this.Control.SetHeight((int)ContextExtensions.ToPixels(Forms.Context, 40));           
             // The padding values are raw pixels, not dp, so the space changes with screen density.
             Control.SetPadding(20, 10, 20, 10);
         }
 
-        private void UpdateTextAlighnment(Entry entryEx)
+        private void UpdateTextAlighnment(Entry entry)
         {
             GravityFlags align = GravityFlags.CenterVertical;
             // For any other alignment value only CenterVertical is applied.
-            switch (entryEx.HorizontalTextAlignment)
+            switch (entry.HorizontalTextAlignment)
             {
                 case Xamarin.Forms.TextAlignment.Start:
                     align |= GravityFlags.Start;
